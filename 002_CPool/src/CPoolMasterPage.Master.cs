@@ -1,0 +1,34 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using CPoolEntities;
+using CPoolBL;
+
+namespace CPool
+{
+    public partial class CPoolMasterPage : System.Web.UI.MasterPage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+            UserBL userBL = new UserBL();
+
+            
+            if (!IsPostBack)
+            {
+                int trip;
+                string tripID = Page.Request.QueryString.Get("TripID");
+                string userId = Page.Request.QueryString.Get("UserId");
+                if (Int32.TryParse(tripID, out trip))//TripID
+                    cPoolHeader.Visible = false;
+                if (Int32.TryParse(userId, out trip))// the other users details
+                    cPoolHeader.Visible = false;
+                User user = userBL.GetUsersDetails(int.Parse(Page.User.Identity.Name));
+                lblUserName.Text = user.UserFirstName + " " + user.UserLastName;
+            }
+        }
+
+        
+    }
+}

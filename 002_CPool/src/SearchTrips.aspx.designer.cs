@@ -1,0 +1,7 @@
+namespace CPool
+{
+    public partial class SearchTrips
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
