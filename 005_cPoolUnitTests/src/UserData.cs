@@ -7,18 +7,27 @@ using CPoolEntities;
 namespace cPoolUnitTests
 {
     /// <summary>
-    /// Tests for the User entity and UserBL. Most tests use the member id 999999999, so they share
-    /// one database record.
+    /// Tests for the User entity and UserBL. Most tests use the member id 999999999, which the
+    /// per-test setup stores.
     /// </summary>
     [TestFixture]
     public class UserData
     {
+        /// <summary>
+        /// Stores user 999999999 before each test, so that no test depends on another's order.
+        /// </summary>
+        [SetUp]
+        public void StoreTestUser()
+        {
+            UserDataTest.StoreTestUser();
+        }
+
         [Test]
         public void CreateUserInstance()
         {
             User user = new User();
 
-            Assert.IsFalse(user != null, "failed to create an empty user object.");
+            Assert.IsTrue(user != null, "failed to create an empty user object.");
         }
 
         [Test]
@@ -84,7 +93,7 @@ namespace cPoolUnitTests
                 flag = false;
             }
 
-            Assert.IsFalse(flag, "failed to set info into user object.");
+            Assert.IsTrue(flag, "failed to set info into user object.");
         }
 
         [Test]
@@ -110,7 +119,7 @@ namespace cPoolUnitTests
 
             flag = userBL.UpdateUsersDetails(user);
 
-            Assert.IsFalse(flag, "failed to set user info into DB.");
+            Assert.IsTrue(flag, "failed to set user info into DB.");
         }
 
         [Test]
@@ -119,11 +128,10 @@ namespace cPoolUnitTests
             UserBL userBL = new UserBL();
             bool flag;
 
-            // Removes the record the save test writes. Because the tests share one record, this
-            // result depends on whether the save test ran first.
+            // Removes the record that the per-test setup writes.
             flag = userBL.DeleteUser(999999999);
 
-            Assert.IsFalse(flag, "failed to remove user from DB.");
+            Assert.IsTrue(flag, "failed to remove user from DB.");
         }
 
         [Test]
@@ -135,7 +143,7 @@ namespace cPoolUnitTests
             // This replaces the User created above, so that empty instance is never used.
             user = userBL.GetUsersDetails(999999999);
 
-            Assert.IsNull(user, "failed to get user from DB.");
+            Assert.IsNotNull(user, "failed to get user from DB.");
         }
 
         [Test]
@@ -146,11 +154,11 @@ namespace cPoolUnitTests
 
             user = userBL.GetUsersDetails(999999999);
 
-            // The id and password match the values the save test stores. The call's result is not
-            // kept, so only the lookup above feeds the assert.
-            userBL.CheckUser(999999999, "999999999");
+            // The id and password match the values the per-test setup stores.
+            bool flag = userBL.CheckUser(999999999, "999999999");
 
-            Assert.IsNull(user, "failed to get user from DB.");
+            Assert.IsNotNull(user, "failed to get user from DB.");
+            Assert.IsTrue(flag, "failed to check user password.");
         }
     }
 }

@@ -41,6 +41,33 @@ namespace cPoolUnitTests
             }
         }
 
+        /// <summary>
+        /// Stores user 999999999 through UserBL before each test, so that no test depends on
+        /// another's order.
+        /// </summary>
+        [TestInitialize]
+        public void TestInitialize()
+        {
+            StoreTestUser();
+        }
+
+        public static void StoreTestUser()
+        {
+            User user = new User();
+            user.CellPhoneNumber = "999999999";
+            user.DefaultDestination = 0;
+            user.DefaultPlacesAvailble = 9;
+            user.DefaultTimeSpanFrom = "99:99";
+            user.DefaultTimeSpanTill = "99:99";
+            user.EmailAddress = "999999999@9999999999.9999999999";
+            user.OfficePhoneNumber = "999999999";
+            user.UserFirstName = "999999999";
+            user.UserId = 999999999;
+            user.UserLastName = "999999999";
+            user.UserPassword = "999999999";
+            new UserBL().UpdateUsersDetails(user);
+        }
+
         [TestMethod]
         public void CreateUserInstance()
         {
@@ -123,8 +150,7 @@ namespace cPoolUnitTests
         {
             UserBL userbl = new UserBL();
 
-            // Removes the row that SaveUserDataToDB writes under ID 999999999. FindUserInDBByID
-            // and CheckUserPassword read that same row, so they pass only while it exists.
+            // Removes the row that the per-test setup writes under ID 999999999.
             bool flag = userbl.DeleteUser(999999999);
 
             Assert.IsTrue(flag, "failed to remove user from DB.");
@@ -136,7 +162,7 @@ namespace cPoolUnitTests
             UserBL userbl = new UserBL();
             User user=new User();
 
-            // Passes only if a row with ID 999999999 is already in the database.
+            // The per-test setup stores the row with ID 999999999.
             user=userbl.GetUsersDetails(999999999);
 
             Assert.IsNotNull(user, "failed to get user from DB.");

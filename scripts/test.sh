@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# The test command: sets everything up (setup.sh), runs every test, and stops what it started.
+source "$(dirname "${BASH_SOURCE[0]}")/setup.sh"
+
+stop() {
+    kill "$(cat "$RUN/standin.pid")" 2>/dev/null || true
+}
+trap stop EXIT
+
+set +e
+dotnet test "$ROOT/CPool.sln" --no-build -nologo 2>&1 | tee "$RUN/test.log"
+status=${PIPESTATUS[0]}
+count() { grep -oE "$1: +[0-9]+" "$RUN/test.log" | awk '{ n += $2 } END { print n + 0 }'; }
+echo "tests: $(count Passed) passed, $(count Failed) failed"
+exit $status
