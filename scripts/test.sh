@@ -1,11 +1,9 @@
 #!/usr/bin/env bash
-# The test command: sets everything up (setup.sh), runs every test, and stops what it started.
+# The test command: sets everything up (setup.sh) with the web host (start-web.sh), runs every
+# test, and stops what it started.
 source "$(dirname "${BASH_SOURCE[0]}")/setup.sh"
-
-stop() {
-    kill "$(cat "$RUN/standin.pid")" 2>/dev/null || true
-}
-trap stop EXIT
+trap 'bash "$ROOT/scripts/stop.sh"' EXIT
+source "$ROOT/scripts/start-web.sh"
 
 set +e
 dotnet test "$ROOT/CPool.sln" --no-build -nologo 2>&1 | tee "$RUN/test.log"

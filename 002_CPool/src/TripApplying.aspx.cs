@@ -101,7 +101,7 @@ namespace CPool
         /*~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~*/
         protected void btnSave_Click(object sender, EventArgs e)
         {
-
+            lblMessage.Text = "Your data wasn't updated.";
             if (StoreTripFields() && _tripBL.InsertTrip(this._trip))
             {
                 this.btnCancel.Visible = false;
@@ -117,7 +117,6 @@ namespace CPool
             {
                 btnCancel.OnClientClick = "Cancel";
                 btnCancel.OnClientClick = "CloseWindow()";
-                lblMessage.Text = "Your data wasn't updated.";
             }
         }
         /*~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~*/

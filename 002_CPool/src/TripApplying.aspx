@@ -1,0 +1,34 @@
+<%@ Page Language="C#" MasterPageFile="~/CPoolMasterPage.Master" AutoEventWireup="true" CodeBehind="TripApplying.aspx.cs" Inherits="CPool.TripApplying" Title="Apply for a ride" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="head" runat="server">
+    <script type="text/javascript">
+        function CloseWindow() { if (window.opener) window.close(); else history.back(); }
+    </script>
+</asp:Content>
+<asp:Content ID="Content2" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h3><asp:Label ID="lblTripOffering" runat="server" Text="Apply for a ride" /></h3>
+    <asp:Label ID="lblHeadDate" runat="server" Text="Date: " /><asp:Label ID="lblToday" runat="server" />
+    <asp:Label ID="lblHour" runat="server" Text=" Hour: " /><asp:Label ID="lblTime" runat="server" />
+    <table>
+        <tr>
+            <td><asp:Label ID="lblDestinations" runat="server" Text="Destination" /></td>
+            <td><asp:DropDownList ID="ddlDestinations" runat="server" />
+                <asp:RangeValidator ID="vldDestination" runat="server" ControlToValidate="ddlDestinations" Type="Integer"
+                    MinimumValue="1" MaximumValue="2147483647" ErrorMessage="Please choose a destination" /></td>
+        </tr>
+        <tr>
+            <td><asp:Label ID="lblTimeLeaving" runat="server" Text="Leaving between" /></td>
+            <td><asp:TextBox ID="txbTimeFrom" runat="server" MaxLength="5" />
+                <asp:RequiredFieldValidator ID="vldTimeFrom" runat="server" ControlToValidate="txbTimeFrom" ErrorMessage="Please enter the time from" />
+                and <asp:TextBox ID="txbTimeTo" runat="server" MaxLength="5" />
+                <asp:RequiredFieldValidator ID="vldTimeTill" runat="server" ControlToValidate="txbTimeTo" ErrorMessage="Please enter the time till" /></td>
+        </tr>
+        <tr>
+            <td><asp:Label ID="lblComment" runat="server" Text="Comment" /></td>
+            <td><asp:TextBox ID="txbComment" runat="server" TextMode="MultiLine" /></td>
+        </tr>
+    </table>
+    <asp:Button ID="btnSave" runat="server" Text="Save" OnClick="btnSave_Click" />
+    <asp:Button ID="btnCancel" runat="server" Text="Cancel" CausesValidation="false" OnClientClick="CloseWindow(); return false;" />
+    <asp:Panel ID="pnlMyTripsLink" runat="server"><a href="MyTripsStatus.aspx?TripAction=2">My applies</a></asp:Panel>
+    <p><asp:Label ID="lblMessage" runat="server" /></p>
+</asp:Content>
