@@ -128,7 +128,7 @@ namespace RalbeNia
                 XmlNodeList nodeList;
                 XmlNode node;
                 // Give it the option of accessing the xml in the server, very good for hosted sites.
-                if (System.Web.HttpContext.Current.Session[" xmlErrors"] == null)
+                if (System.Web.HttpContext.Current.Session["xmlErrors"] == null)
                     xmlDoc.Load(SqlErrorXMLPath);
 
                 else

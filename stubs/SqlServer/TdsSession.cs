@@ -390,8 +390,11 @@ namespace SqlServerStandIn
                 w.Bytes(B_VarChar(reader.GetName(i)));
             }
             long rows = 0;
+            // A schema-only request (SET FMTONLY ON) gets the columns and no rows.
             while (reader.Read())
             {
+                if (_formatOnly)
+                    continue;
                 rows++;
                 w.Byte(0xD1);
                 for (int i = 0; i < columns; i++)

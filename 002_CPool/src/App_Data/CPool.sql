@@ -150,3 +150,11 @@ CREATE FUNCTION UpdatePlacesAvailable(TripId int, Seats int) RETURNS int LANGUAG
 CREATE FUNCTION DeleteTrip(TripId int) RETURNS int LANGUAGE sql AS $$
     UPDATE Trips SET "Trip_MatchId" = -1 WHERE "Trip_MatchId" = TripId;
     WITH d AS (DELETE FROM Trips WHERE "Trip_Id" = TripId RETURNING 1) SELECT count(*)::int FROM d $$;
+
+-- Roles, for the company library's error page (BaseErrorPage asks whether an ID may see an
+-- error's details).
+CREATE TABLE UserRoles ("UserId" text, "RoleName" text, PRIMARY KEY ("UserId", "RoleName"));
+INSERT INTO UserRoles VALUES ('1000', 'ErrorDetailsAdministrator');
+CREATE FUNCTION Roles_IsUserInRole(UserId text, RoleName text) RETURNS TABLE ("IsInRole" int) LANGUAGE sql AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM UserRoles r WHERE r."UserId" = UserId AND r."RoleName" = RoleName)
+        THEN 1 ELSE 0 END $$;

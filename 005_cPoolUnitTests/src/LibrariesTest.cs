@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Mail;
+using System.Text.RegularExpressions;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using BraneTec;
+
+namespace cPoolUnitTests
+{
+    /// <summary>
+    /// The company libraries BraneTec and RalbeNia through their example (examples/Libraries), as
+    /// a browser uses it.
+    /// </summary>
+    [TestClass]
+    public class LibrariesTest
+    {
+        #region Helpers
+        private static WebSession Click(string button)
+        {
+            WebSession web = new WebSession();
+            web.Get("examples/Libraries/Default.aspx");
+            web.Post(new Dictionary<string, string> { { button, "x" } });
+            return web;
+        }
+
+        /// <summary>
+        /// Clicks one of the error page's image buttons, found by its image.
+        /// </summary>
+        private static void ClickImage(WebSession web, string image, Dictionary<string, string> fields)
+        {
+            string name = Regex.Match(web.Html, "<input[^>]*type=\"image\"[^>]*name=\"([^\"]+)\"[^>]*" + image + "|<input[^>]*name=\"([^\"]+)\"[^>]*type=\"image\"[^>]*" + image).Groups[1].Value;
+            fields[name + ".x"] = "1";
+            fields[name + ".y"] = "1";
+            web.Post(fields);
+        }
+        #endregion
+
+        #region Tests
+        [TestMethod]
+        public void ErrorPageTranslatesASqlExceptionAndShowsDetailsToPermittedIds()
+        {
+            WebSession web = Click("btnSqlError");
+            StringAssert.Contains(web.Html, "The database has no such procedure.");
+            StringAssert.Contains(web.Html, "The example called a procedure that the database does not have.");
+
+            ClickImage(web, "ButtonShowDetails_Gray", new Dictionary<string, string>());
+            string password = Regex.Match(web.Html, "<input[^>]*type=\"password\"[^>]*name=\"([^\"]+)\"|<input[^>]*name=\"([^\"]+)\"[^>]*type=\"password\"").Groups[1].Value;
+            ClickImage(web, "BlueArrow", new Dictionary<string, string> { { password, "2000" } });
+            StringAssert.Contains(web.Html, "אין הרשאה לצפות בפרטי שגיאה");
+            Assert.IsFalse(web.Html.Contains("ExceptionName :"));
+
+            ClickImage(web, "BlueArrow", new Dictionary<string, string> { { password, "1000" } });
+            StringAssert.Contains(web.Html, "ExceptionName :  </span><span>SqlException");
+            StringAssert.Contains(web.Html, "2812");
+        }
+
+        [TestMethod]
+        public void ErrorPageTranslatesOtherExceptionsWithTheirParameters()
+        {
+            StringAssert.Contains(Click("btnArgumentError").Html, "The value of Destination is not valid.");
+            WebSession web = Click("btnOtherError");
+            StringAssert.Contains(web.Html, "התרחשה שגיאת זמן ריצה במערכת");
+            Assert.IsFalse(web.Html.Contains("מהות התקלה"));
+        }
+
+        [TestMethod]
+        public void MailGoesThroughTheSmtpServer()
+        {
+            WebSession web = Click("btnSendMail");
+            StringAssert.Contains(web.Html, "The mail was sent.");
+            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.run/smtp.log"));
+            StringAssert.Contains(log, "Subject: Ride request from Dana to Haifa");
+            StringAssert.Contains(log, "Dana asks to join your ride to Haifa.");
+        }
+
+        [TestMethod]
+        public void MailNeedsTheSmtpServerSetting()
+        {
+            SmtpException ex = Assert.ThrowsException<SmtpException>(() => new BaseMail().SendMail(new MailMessage("a@b.c", "d@e.f")));
+            Assert.AreEqual("SmtpServer key is not defined in web.config", ex.Message);
+        }
+
+        [TestMethod]
+        public void ProxyCallsTheServiceAndTraces()
+        {
+            WebSession web = Click("btnCallService");
+            Assert.AreEqual("Hello, Dana", web.Text("lblService"));
+            string trace = web.Html.Replace("&nbsp;", " ");
+            StringAssert.Contains(trace, "BRARITIXStatistics");
+            StringAssert.Contains(trace, "Before web service call: Hello");
+            StringAssert.Contains(trace, "After web service call: Hello");
+        }
+
+        [TestMethod]
+        public void EntityAndDataAccessCalls()
+        {
+            string results = Click("btnRunDal").Html;
+            StringAssert.Contains(results, "Clone: Dana, 3 seats; Compare with the original: 0");
+            StringAssert.Contains(results, "Compare after a change: -1");
+            StringAssert.Contains(results, "GetDataSet: 4 destinations");
+            StringAssert.Contains(results, "Trip_CreationTime is Utc");
+            StringAssert.Contains(results, "ExecuteScalar: first destination code 1");
+            StringAssert.Contains(results, "ExecuteReader: Main gate, Parking lot, Train station");
+            StringAssert.Contains(results, "CreateParamReturnValue: return code 0");
+            StringAssert.Contains(results, "RollBackTrans: 0 users stored");
+            StringAssert.Contains(results, "CommitTrans: 1 user stored, Committed");
+            StringAssert.Contains(results, "Update: 0 users left");
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Libraries.ErrorPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <title>Error</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+    </form>
+</body>
+</html>
