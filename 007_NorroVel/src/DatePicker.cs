@@ -143,10 +143,10 @@ namespace NorroVel
 
         protected override void OnPreRender(EventArgs e)
         {
-            // Defines ApplicationPath for the client script and loads Src relative to it; the
+            // Defines ApplicationPath for the client script and loads Src, which already holds it; the
             // fixed key keeps this to one block per page.
             this.Page.RegisterClientScriptBlock("HEBREW_CALENDAR_POPUP_SCRIPT",
-                "<script language='javascript'>var ApplicationPath='" + this.Context.Request.ApplicationPath + "';</script> <script language='javascript' src='" + this.Context.Request.ApplicationPath + Src + "'></script>");
+                "<script language='javascript'>var ApplicationPath='" + this.Context.Request.ApplicationPath + "';</script> <script language='javascript' src='" + Src + "'></script>");
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -172,7 +172,7 @@ namespace NorroVel
                                 + this.StartDate.ToShortDateString() + "')");   
                 else
                     img.Attributes.Add("onclick", 
-                        "javascript:popUpModalCalendar('" + this.Context.Request.ApplicationPath + this.PopUpPage + "'," 
+                        "javascript:popUpModalCalendar('" + this.PopUpPage + "'," 
                             + this.DateControl +",'" + this.StartDate.ToShortDateString() + "')");
 
             }

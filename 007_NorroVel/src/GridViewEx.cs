@@ -87,6 +87,18 @@ namespace NorroVel
             return result;
         }
 
+        /// <summary>
+        /// Mono's GridView renders the table it built itself rather than its child controls, so the
+        /// table that replaces it for the empty case is rendered here.
+        /// </summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (_headerRow2 != null || _footerRow2 != null)
+                RenderChildren(writer);
+            else
+                base.Render(writer);
+        }
+
         protected GridViewRow _footerRow2 = null;
         protected GridViewRow _headerRow2 = null;      
 

@@ -33,3 +33,30 @@ function CheckTime(box) {
         box.value = '';
     }
 }
+
+// Lets digits and one decimal point or minus sign through (onkeypress).
+function validateNumeric() {
+    var e = window.event;
+    var key = String.fromCharCode(e.keyCode || e.which);
+    if (!/[0-9.\-]/.test(key))
+        e.preventDefault();
+}
+
+// Adds the slashes of dd/mm/yyyy while typing.
+function addDashesDate(box) {
+    var key = window.event ? window.event.keyCode : 0;
+    if (key != 8 && key != 46 && (box.value.length == 2 || box.value.length == 5))
+        box.value += '/';
+}
+
+// A date must be dd/mm/yyyy and a real day (onblur).
+function CheckDateFormat(box) {
+    if (box.value == '')
+        return;
+    var m = /^(\d{2})\/(\d{2})\/(\d{4})$/.exec(box.value);
+    var date = m ? new Date(m[3], m[2] - 1, m[1]) : null;
+    if (!date || date.getDate() != m[1] || date.getMonth() != m[2] - 1) {
+        alert('Please enter the date as dd/mm/yyyy');
+        box.value = '';
+    }
+}
