@@ -84,7 +84,7 @@ namespace SqlServerStandIn
                 if (!ReadExactly(header, 8))
                     return null;
                 type = header[0];
-                status = header[1];
+                status |= header[1];
                 int length = (header[2] << 8) | header[3];
                 byte[] body = new byte[length - 8];
                 if (!ReadExactly(body, body.Length))
