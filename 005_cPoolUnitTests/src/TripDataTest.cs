@@ -29,12 +29,17 @@ namespace cPoolUnitTests
         public void StoreUsers()
         {
             foreach (int id in new[] { DRIVER, PASSENGER })
-            {
-                User user = new User { UserId = id, UserFirstName = "First" + id, UserLastName = "Last", CellPhoneNumber = "050-1234567",
-                    OfficePhoneNumber = "", EmailAddress = "a@b.c", DefaultDestination = 1, DefaultTimeSpanFrom = "08:00",
-                    DefaultTimeSpanTill = "09:00", DefaultPlacesAvailble = 3, UserPassword = "pw" + id };
-                _userBL.UpdateUsersDetails(user);
-            }
+                StoreUser(id, 1, 3, "pw" + id);
+        }
+
+        /// <summary>
+        /// Stores a user named "First{id} Last" who leaves between 08:00 and 09:00.
+        /// </summary>
+        internal static void StoreUser(int id, int destination, int seats, string password)
+        {
+            new UserBL().UpdateUsersDetails(new User { UserId = id, UserFirstName = "First" + id, UserLastName = "Last", CellPhoneNumber = "050-1234567",
+                OfficePhoneNumber = "", EmailAddress = "a@b.c", DefaultDestination = destination, DefaultTimeSpanFrom = "08:00",
+                DefaultTimeSpanTill = "09:00", DefaultPlacesAvailble = seats, UserPassword = password });
         }
 
         [TestCleanup]

@@ -27,9 +27,7 @@ namespace cPoolUnitTests
         public void StoreUsers()
         {
             foreach (int id in new[] { DRIVER, PASSENGER })
-                _userBL.UpdateUsersDetails(new User { UserId = id, UserFirstName = "First" + id, UserLastName = "Last", CellPhoneNumber = "050-1234567",
-                    OfficePhoneNumber = "", EmailAddress = "a@b.c", DefaultDestination = 3, DefaultTimeSpanFrom = "08:00",
-                    DefaultTimeSpanTill = "09:00", DefaultPlacesAvailble = 1, UserPassword = "pw" });
+                TripDataTest.StoreUser(id, 3, 1, "pw");
         }
 
         [TestCleanup]

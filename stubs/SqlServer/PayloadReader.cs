@@ -40,104 +40,40 @@ namespace SqlServerStandIn
             byte type = Byte();
             switch (type)
             {
-                case 0x1F: return null;
-                case 0x30: return (int)Byte();
-                case 0x32: return Byte() != 0;
-                case 0x34: return (int)BitConverter.ToInt16(Bytes(2), 0);
-                case 0x38: return BitConverter.ToInt32(Bytes(4), 0);
-                case 0x7F: return BitConverter.ToInt64(Bytes(8), 0);
-                case 0x3E: return BitConverter.ToDouble(Bytes(8), 0);
-                case 0x3D: return DateTimeValue(Bytes(8));
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24: case 0x6E:
+                case 0x26: case 0x6F:
                     {
+                        // INTN and DATETIMEN: maximum length, then length and value.
                         Byte();
                         int length = Byte();
                         if (length == 0)
                             return null;
                         byte[] v = Bytes(length);
-                        switch (type)
-                        {
-                            case 0x68: return v[0] != 0;
-                            case 0x6D: return length == 4 ? BitConverter.ToSingle(v, 0) : BitConverter.ToDouble(v, 0);
-                            case 0x6F: return DateTimeValue(v);
-                            case 0x24: return new Guid(v);
-                            case 0x6E: return (length == 4 ? BitConverter.ToInt32(v, 0) : ((long)BitConverter.ToInt32(v, 0) << 32) | BitConverter.ToUInt32(v, 4)) / 10000m;
-                            default: return length == 1 ? v[0] : length == 2 ? BitConverter.ToInt16(v, 0) : length == 4 ? BitConverter.ToInt32(v, 0) : (object)BitConverter.ToInt64(v, 0);
-                        }
+                        if (type == 0x6F)
+                            return DateTimeValue(v);
+                        return length == 1 ? v[0] : length == 2 ? BitConverter.ToInt16(v, 0) : length == 4 ? BitConverter.ToInt32(v, 0) : (object)BitConverter.ToInt64(v, 0);
                     }
-                case 0x6A: case 0x6C:
+                case 0xE7: case 0xEF:
                     {
-                        Byte();
-                        Byte();
-                        int scale = Byte();
-                        int length = Byte();
-                        if (length == 0)
-                            return null;
-                        bool positive = Byte() == 1;
-                        byte[] magnitude = Bytes(length - 1);
-                        decimal value = 0;
-                        for (int i = magnitude.Length - 1; i >= 0; i--)
-                            value = value * 256 + magnitude[i];
-                        for (int i = 0; i < scale; i++)
-                            value /= 10;
-                        return positive ? value : -value;
-                    }
-                case 0x28:
-                    {
-                        int length = Byte();
-                        return length == 0 ? null : (object)new DateTime(1, 1, 1).AddDays(Int24(Bytes(3), 0));
-                    }
-                case 0x2A:
-                    {
-                        int scale = Byte();
-                        int length = Byte();
-                        if (length == 0)
-                            return null;
-                        byte[] v = Bytes(length);
-                        long time = 0;
-                        for (int i = length - 4; i >= 0; i--)
-                            time = time * 256 + v[i];
-                        for (int i = scale; i < 7; i++)
-                            time *= 10;
-                        return new DateTime(1, 1, 1).AddDays(Int24(v, length - 3)).AddTicks(time);
-                    }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
-                    {
+                        // NVARCHAR and NCHAR: maximum length and collation; over 4000 characters
+                        // the value comes in chunks.
                         int max = UShort();
-                        bool isText = type != 0xA5 && type != 0xAD;
-                        if (isText)
-                            Bytes(5);
-                        byte[] v;
-                        if (max == 0xFFFF)
-                        {
-                            long total = BitConverter.ToInt64(Bytes(8), 0);
-                            if (total == -1)
-                                return null;
-                            MemoryStream chunks = new MemoryStream();
-                            int chunk;
-                            while ((chunk = BitConverter.ToInt32(Bytes(4), 0)) != 0)
-                                chunks.Write(Bytes(chunk), 0, chunk);
-                            v = chunks.ToArray();
-                        }
-                        else
+                        Bytes(5);
+                        if (max != 0xFFFF)
                         {
                             int length = UShort();
-                            if (length == 0xFFFF)
-                                return null;
-                            v = Bytes(length);
+                            return length == 0xFFFF ? null : Encoding.Unicode.GetString(Bytes(length));
                         }
-                        if (!isText)
-                            return v;
-                        return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(v) : Encoding.Latin1.GetString(v);
+                        if (BitConverter.ToInt64(Bytes(8), 0) == -1)
+                            return null;
+                        MemoryStream chunks = new MemoryStream();
+                        int chunk;
+                        while ((chunk = BitConverter.ToInt32(Bytes(4), 0)) != 0)
+                            chunks.Write(Bytes(chunk), 0, chunk);
+                        return Encoding.Unicode.GetString(chunks.ToArray());
                     }
                 default:
                     throw new NotSupportedException("TDS parameter type 0x" + type.ToString("X2"));
             }
-        }
-
-        private static int Int24(byte[] v, int offset)
-        {
-            return v[offset] | (v[offset + 1] << 8) | (v[offset + 2] << 16);
         }
 
         private static DateTime DateTimeValue(byte[] v)

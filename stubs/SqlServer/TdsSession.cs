@@ -497,8 +497,6 @@ namespace SqlServerStandIn
                 return DBNull.Value;
             if (value is DateTime)
                 return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
-            if (value is bool)
-                return (bool)value ? "true" : "false";
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
