@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using BraneTec;
+using CPoolBL;
+using ObreTia.DataAccess;
 
 namespace cPoolUnitTests
 {
@@ -16,6 +20,17 @@ namespace cPoolUnitTests
     public class LibrariesTest
     {
         #region Helpers
+        /// <summary>
+        /// A DAL derived from BaseDal that makes its bulk insert, as the example's does.
+        /// </summary>
+        private class BulkDal : BaseDal
+        {
+            public void InsertUsers(DataTable users)
+            {
+                InsertBulkDataTable(users, "Users", new SqlCommand());
+            }
+        }
+
         private static WebSession Click(string button)
         {
             WebSession web = new WebSession();
@@ -106,6 +121,23 @@ namespace cPoolUnitTests
             StringAssert.Contains(results, "RollBackTrans: 0 users stored");
             StringAssert.Contains(results, "CommitTrans: 1 user stored, Committed");
             StringAssert.Contains(results, "Update: 0 users left");
+            StringAssert.Contains(results, "InsertBulkDataTable: 2 users stored, First and Second");
+            StringAssert.Contains(results, "Update: 0 bulk users left");
+            Assert.IsNull(new UserBL().GetUsersDetails(888888889));
+        }
+
+        [TestMethod]
+        public void BulkInsertWithARefusedRowStoresNone()
+        {
+            UserDataTest.StoreTestUser();
+            DataTable users = new DataTable();
+            users.Columns.Add("User_Id", typeof(int));
+            users.Rows.Add(999999990);
+            users.Rows.Add(999999999);
+            Exception ex = Assert.ThrowsException<Exception>(() => new BulkDal().InsertUsers(users));
+            Assert.AreEqual(BaseDal.ERROR_MESSAGE, ex.Message);
+            Assert.IsInstanceOfType(ex.InnerException, typeof(SqlException));
+            Assert.IsNull(new UserBL().GetUsersDetails(999999990));
         }
         #endregion
     }

@@ -91,6 +91,18 @@ namespace Libraries
             users.Rows[0].Delete();
             new ExampleDal().DeleteUsers(users);
             results.AppendLine("Update: " + new ExampleDal().GetUser(EXAMPLE_USER).Rows.Count + " users left");
+
+            DataTable bulk = users.Clone();
+            bulk.Rows.Add(EXAMPLE_USER + 1, "Bulk", "First");
+            bulk.Rows.Add(EXAMPLE_USER + 2, "Bulk", "Second");
+            new ExampleDal().InsertUsers(bulk);
+            DataTable stored = new ExampleDal().GetUser(EXAMPLE_USER + 1);
+            stored.Merge(new ExampleDal().GetUser(EXAMPLE_USER + 2));
+            results.AppendLine("InsertBulkDataTable: " + stored.Rows.Count + " users stored, " + stored.Rows[0]["User_FirstName"] + " and " + stored.Rows[1]["User_FirstName"]);
+            foreach (DataRow row in stored.Rows)
+                row.Delete();
+            new ExampleDal().DeleteUsers(stored);
+            results.AppendLine("Update: " + (new ExampleDal().GetUser(EXAMPLE_USER + 1).Rows.Count + new ExampleDal().GetUser(EXAMPLE_USER + 2).Rows.Count) + " bulk users left");
             litResults.Text = HttpUtility.HtmlEncode(results.ToString());
         }
         #endregion

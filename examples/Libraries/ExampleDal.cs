@@ -99,6 +99,14 @@ namespace Libraries
             Update(users, null, null, deleteCmd);
         }
 
+        /// <summary>
+        /// Stores the rows of a table laid out as the Users table in one bulk copy.
+        /// </summary>
+        public void InsertUsers(DataTable users)
+        {
+            InsertBulkDataTable(users, "Users", new SqlCommand());
+        }
+
         public void CallMissingProcedure()
         {
             ExecuteNonQuery(new SqlCommand("NoSuchProcedure"));

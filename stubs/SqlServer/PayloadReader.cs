@@ -37,43 +37,62 @@ namespace SqlServerStandIn
         /// </summary>
         public object TypedValue()
         {
+            int max;
+            byte type = TypeInfo(out max);
+            return Value(type, max);
+        }
+
+        /// <summary>
+        /// Reads TYPE_INFO: the type and its maximum length (the collation of a string is skipped).
+        /// </summary>
+        public byte TypeInfo(out int max)
+        {
             byte type = Byte();
             switch (type)
             {
                 case 0x26: case 0x6F:
-                    {
-                        // INTN and DATETIMEN: maximum length, then length and value.
-                        Byte();
-                        int length = Byte();
-                        if (length == 0)
-                            return null;
-                        byte[] v = Bytes(length);
-                        if (type == 0x6F)
-                            return DateTimeValue(v);
-                        return length == 1 ? v[0] : length == 2 ? BitConverter.ToInt16(v, 0) : length == 4 ? BitConverter.ToInt32(v, 0) : (object)BitConverter.ToInt64(v, 0);
-                    }
+                    // INTN and DATETIMEN.
+                    max = Byte();
+                    break;
                 case 0xE7: case 0xEF:
-                    {
-                        // NVARCHAR and NCHAR: maximum length and collation; over 4000 characters
-                        // the value comes in chunks.
-                        int max = UShort();
-                        Bytes(5);
-                        if (max != 0xFFFF)
-                        {
-                            int length = UShort();
-                            return length == 0xFFFF ? null : Encoding.Unicode.GetString(Bytes(length));
-                        }
-                        if (BitConverter.ToInt64(Bytes(8), 0) == -1)
-                            return null;
-                        MemoryStream chunks = new MemoryStream();
-                        int chunk;
-                        while ((chunk = BitConverter.ToInt32(Bytes(4), 0)) != 0)
-                            chunks.Write(Bytes(chunk), 0, chunk);
-                        return Encoding.Unicode.GetString(chunks.ToArray());
-                    }
+                    // NVARCHAR and NCHAR.
+                    max = UShort();
+                    Bytes(5);
+                    break;
                 default:
                     throw new NotSupportedException("TDS parameter type 0x" + type.ToString("X2"));
             }
+            return type;
+        }
+
+        /// <summary>
+        /// Reads a value of a type that TypeInfo read; null stands for SQL NULL.
+        /// </summary>
+        public object Value(byte type, int max)
+        {
+            if (type == 0x26 || type == 0x6F)
+            {
+                int length = Byte();
+                if (length == 0)
+                    return null;
+                byte[] v = Bytes(length);
+                if (type == 0x6F)
+                    return DateTimeValue(v);
+                return length == 1 ? v[0] : length == 2 ? BitConverter.ToInt16(v, 0) : length == 4 ? BitConverter.ToInt32(v, 0) : (object)BitConverter.ToInt64(v, 0);
+            }
+            // Strings: over 4000 characters the value comes in chunks.
+            if (max != 0xFFFF)
+            {
+                int length = UShort();
+                return length == 0xFFFF ? null : Encoding.Unicode.GetString(Bytes(length));
+            }
+            if (BitConverter.ToInt64(Bytes(8), 0) == -1)
+                return null;
+            MemoryStream chunks = new MemoryStream();
+            int chunk;
+            while ((chunk = BitConverter.ToInt32(Bytes(4), 0)) != 0)
+                chunks.Write(Bytes(chunk), 0, chunk);
+            return Encoding.Unicode.GetString(chunks.ToArray());
         }
 
         private static DateTime DateTimeValue(byte[] v)

@@ -2,7 +2,8 @@
 // data or answers of its own: it listens on 127.0.0.1, speaks as much of SQL Server's TDS 7.4
 // protocol as System.Data.SqlClient needs (pre-login without encryption, login, stored-procedure
 // calls with their parameters, SQL batches, result sets, row counts, errors, transactions,
-// attention) and hands every call on to PostgreSQL, where the project's schema does the work.
+// attention, SqlBulkCopy's bulk load) and hands every call on to PostgreSQL, where the project's
+// schema does the work.
 //
 // Usage: dotnet SqlServer.dll [port] [PostgreSQL connection string]
 //   defaults: 1433 and the CPOOL_PG environment variable, else the local cpool database.

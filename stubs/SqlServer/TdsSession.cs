@@ -8,6 +8,7 @@ namespace SqlServerStandIn
     using System.IO;
     using System.Net.Sockets;
     using System.Text;
+    using System.Text.RegularExpressions;
     using Npgsql;
 
     public class TdsSession
@@ -17,6 +18,10 @@ namespace SqlServerStandIn
         private static readonly byte[] COLLATION = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         private static readonly DateTime SQL_EPOCH = new DateTime(1900, 1, 1);
         private static long _nextTransactionId = 1;
+        // SqlBulkCopy's first batch: the transaction count, the destination's columns and their
+        // collations.
+        private static readonly Regex BULK_TARGET_QUERY = new Regex(
+            @"^select @@trancount; SET FMTONLY ON select \* from (.+) SET FMTONLY OFF exec .*sp_tablecollations_\d+ ");
 
         private readonly TcpClient _client;
         private readonly NetworkStream _stream;
@@ -25,6 +30,7 @@ namespace SqlServerStandIn
         private NpgsqlTransaction _transaction;
         private long _transactionId;
         private bool _formatOnly;
+        private string _bulkTable;
         #endregion
 
         public TdsSession(TcpClient client, string pgConnectionString)
@@ -56,6 +62,7 @@ namespace SqlServerStandIn
                         case 0x03: Send(Rpc(payload)); break;
                         case 0x0E: Send(TransactionRequest(payload)); break;
                         case 0x06: Send(Attention()); break;
+                        case 0x07: Send(BulkLoad(payload)); break;
                         default: Send(Error("Unsupported TDS message type " + type, 0xFD)); break;
                     }
                 }
@@ -219,8 +226,76 @@ namespace SqlServerStandIn
                 w.Done(0xFD, 0, 0, 0);
                 return w.ToArray();
             }
-            using (NpgsqlCommand cmd = new NpgsqlCommand(sql, _pg, _transaction))
-                Execute(w, cmd, 0xFD, false);
+            // SqlBulkCopy names its destination table, then sends the rows as a bulk-load message.
+            if (trimmed.StartsWith("insert bulk ", StringComparison.OrdinalIgnoreCase))
+            {
+                _bulkTable = trimmed.Substring(12, trimmed.IndexOf(" (") - 12).Replace("[", "").Replace("]", "");
+                w.Done(0xFD, 0, 0, 0);
+                return w.ToArray();
+            }
+            NpgsqlCommand cmd = new NpgsqlCommand(sql, _pg, _transaction);
+            Match bulkTarget = BULK_TARGET_QUERY.Match(sql);
+            if (bulkTarget.Success)
+            {
+                // No collations in PostgreSQL: a NULL collation_name for each column.
+                string table = bulkTarget.Groups[1].Value.Replace("[", "").Replace("]", "");
+                cmd.CommandText = "SELECT @trancount AS trancount; SELECT * FROM " + Quote(table) + " WHERE false; "
+                    + "SELECT attnum::int AS colid, attname::text AS name, NULL::text AS tds_collation, NULL::text AS collation_name "
+                    + "FROM pg_attribute WHERE attrelid = @table::regclass AND attnum > 0 AND NOT attisdropped ORDER BY attnum";
+                cmd.Parameters.AddWithValue("trancount", _transaction == null ? 0 : 1);
+                cmd.Parameters.AddWithValue("table", table);
+            }
+            using (cmd)
+                Execute(w, cmd, 0xFD, bulkTarget.Success);
+            return w.ToArray();
+        }
+
+        /// <summary>
+        /// The rows of a bulk load (COLMETADATA, then ROW tokens) go into the table that "insert
+        /// bulk" named, matched by position, in one PostgreSQL transaction: a row that fails stores
+        /// none.
+        /// </summary>
+        private byte[] BulkLoad(byte[] payload)
+        {
+            PayloadReader r = new PayloadReader(payload, 0);
+            r.Byte();
+            int columns = r.UShort();
+            byte[] types = new byte[columns];
+            int[] max = new int[columns];
+            StringBuilder sql = new StringBuilder("INSERT INTO " + Quote(_bulkTable) + " (");
+            StringBuilder values = new StringBuilder(") VALUES (");
+            for (int i = 0; i < columns; i++)
+            {
+                r.Bytes(6);
+                types[i] = r.TypeInfo(out max[i]);
+                sql.Append(i == 0 ? "" : ", ").Append('"').Append(r.Unicode(r.Byte()).Replace("\"", "\"\"")).Append('"');
+                values.Append(i == 0 ? "$" : ", $").Append(i + 1);
+            }
+            sql.Append(values).Append(")");
+
+            TokenWriter w = new TokenWriter();
+            NpgsqlTransaction transaction = _pg.BeginTransaction();
+            int rows = 0;
+            try
+            {
+                while (r.Byte() == 0xD1)
+                {
+                    using (NpgsqlCommand cmd = new NpgsqlCommand(sql.ToString(), _pg, transaction))
+                    {
+                        for (int i = 0; i < columns; i++)
+                            cmd.Parameters.Add(new NpgsqlParameter { Value = AsText(r.Value(types[i], max[i])), NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown });
+                        rows += cmd.ExecuteNonQuery();
+                    }
+                }
+                transaction.Commit();
+                w.Done(0xFD, 0x10, 0, rows);
+            }
+            catch (PostgresException ex)
+            {
+                transaction.Rollback();
+                w.Error(50000, 16, ex.MessageText);
+                w.Done(0xFD, 0x02, 0, 0);
+            }
             return w.ToArray();
         }
 
