@@ -258,7 +258,7 @@ namespace SqlServerStandIn
         private byte[] BulkLoad(byte[] payload)
         {
             PayloadReader r = new PayloadReader(payload, 0);
-            r.Byte();
+            r.Byte(); // COLMETADATA
             int columns = r.UShort();
             byte[] types = new byte[columns];
             int[] max = new int[columns];
@@ -266,7 +266,7 @@ namespace SqlServerStandIn
             StringBuilder values = new StringBuilder(") VALUES (");
             for (int i = 0; i < columns; i++)
             {
-                r.Bytes(6);
+                r.Bytes(6); // user type and flags
                 types[i] = r.TypeInfo(out max[i]);
                 sql.Append(i == 0 ? "" : ", ").Append('"').Append(r.Unicode(r.Byte()).Replace("\"", "\"\"")).Append('"');
                 values.Append(i == 0 ? "$" : ", $").Append(i + 1);
