@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using BraneTec;
 using CPoolBL;
+using CPoolDAL;
 using ObreTia.DataAccess;
 
 namespace cPoolUnitTests
@@ -21,7 +22,8 @@ namespace cPoolUnitTests
     {
         #region Helpers
         /// <summary>
-        /// A DAL derived from BaseDal that makes its bulk insert, as the example's does.
+        /// A DAL derived from BaseDal that makes its bulk insert and its adapter update, as the
+        /// example's does.
         /// </summary>
         private class BulkDal : BaseDal
         {
@@ -29,14 +31,37 @@ namespace cPoolUnitTests
             {
                 InsertBulkDataTable(users, "Users", new SqlCommand());
             }
+
+            public void DeleteUsers(DataTable users)
+            {
+                SqlCommand deleteCmd = new SqlCommand("DeleteUserByID");
+                deleteCmd.CommandType = CommandType.StoredProcedure;
+                CreateAdapterParam(deleteCmd, "UserId", "User_Id");
+                Update(users, null, null, deleteCmd);
+            }
         }
 
-        private static WebSession Click(string button)
+        /// <summary>
+        /// Clicks a button of the example's page, signed in with the given ID when there is one.
+        /// </summary>
+        private static WebSession Click(string button, string destination = "Haifa", string signIn = null)
         {
             WebSession web = new WebSession();
             web.Get("examples/Libraries/Default.aspx");
-            web.Post(new Dictionary<string, string> { { button, "x" } });
+            if (signIn != null)
+                web.Post(new Dictionary<string, string> { { "btnSignIn", "x" }, { "txtSignIn", signIn } });
+            web.Post(new Dictionary<string, string> { { button, "x" }, { "txtDestination", destination } });
             return web;
+        }
+
+        /// <summary>
+        /// Opens the error page's details part and types the ID that asks for them.
+        /// </summary>
+        private static void ShowDetails(WebSession web, string id)
+        {
+            ClickImage(web, "ButtonShowDetails_Gray", new Dictionary<string, string>());
+            string password = Regex.Match(web.Html, "<input[^>]*type=\"password\"[^>]*name=\"([^\"]+)\"|<input[^>]*name=\"([^\"]+)\"[^>]*type=\"password\"").Groups[1].Value;
+            ClickImage(web, "BlueArrow", new Dictionary<string, string> { { password, id } });
         }
 
         /// <summary>
@@ -56,16 +81,19 @@ namespace cPoolUnitTests
         public void ErrorPageTranslatesASqlExceptionAndShowsDetailsToPermittedIds()
         {
             WebSession web = Click("btnSqlError");
-            StringAssert.Contains(web.Html, "The database has no such procedure.");
-            StringAssert.Contains(web.Html, "The example called a procedure that the database does not have.");
-
-            ClickImage(web, "ButtonShowDetails_Gray", new Dictionary<string, string>());
-            string password = Regex.Match(web.Html, "<input[^>]*type=\"password\"[^>]*name=\"([^\"]+)\"|<input[^>]*name=\"([^\"]+)\"[^>]*type=\"password\"").Groups[1].Value;
-            ClickImage(web, "BlueArrow", new Dictionary<string, string> { { password, "2000" } });
+            ShowDetails(web, "1000");
             StringAssert.Contains(web.Html, "אין הרשאה לצפות בפרטי שגיאה");
             Assert.IsFalse(web.Html.Contains("ExceptionName :"));
 
-            ClickImage(web, "BlueArrow", new Dictionary<string, string> { { password, "1000" } });
+            web = Click("btnSqlError", signIn: "2000");
+            StringAssert.Contains(web.Html, "The database has no such procedure.");
+            StringAssert.Contains(web.Html, "The example called a procedure that the database does not have.");
+            ShowDetails(web, "2000");
+            StringAssert.Contains(web.Html, "אין הרשאה לצפות בפרטי שגיאה");
+            Assert.IsFalse(web.Html.Contains("ExceptionName :"));
+
+            web = Click("btnSqlError", signIn: "1000");
+            ShowDetails(web, "1000");
             StringAssert.Contains(web.Html, "ExceptionName :  </span><span>SqlException");
             StringAssert.Contains(web.Html, "2812");
         }
@@ -73,8 +101,11 @@ namespace cPoolUnitTests
         [TestMethod]
         public void ErrorPageTranslatesOtherExceptionsWithTheirParameters()
         {
-            StringAssert.Contains(Click("btnArgumentError").Html, "The value of Destination is not valid.");
-            WebSession web = Click("btnOtherError");
+            WebSession web = Click("btnArgumentError", "Haifa & Akko", "1000");
+            StringAssert.Contains(web.Html, "The value of Destination is not valid.");
+            ShowDetails(web, "1000");
+            StringAssert.Contains(web.Html, "Unknown destination: Haifa &amp; Akko");
+            web = Click("btnOtherError");
             StringAssert.Contains(web.Html, "התרחשה שגיאת זמן ריצה במערכת");
             Assert.IsFalse(web.Html.Contains("מהות התקלה"));
         }
@@ -138,6 +169,33 @@ namespace cPoolUnitTests
             Assert.AreEqual(BaseDal.ERROR_MESSAGE, ex.Message);
             Assert.IsInstanceOfType(ex.InnerException, typeof(SqlException));
             Assert.IsNull(new UserBL().GetUsersDetails(999999990));
+        }
+
+        [TestMethod]
+        public void EveryCallInATransactionEndsWithIt()
+        {
+            UserDataTest.StoreTestUser();
+            UsersDal dal = new UsersDal();
+            dal.GetUser(999999999);
+            dal.CreateTransaction();
+            dal.DeleteUser(999999999);
+            Assert.AreEqual(0, dal.GetUser(999999999).Rows.Count);
+            dal.RollBackTrans();
+            Assert.IsNotNull(new UserBL().GetUsersDetails(999999999));
+
+            BulkDal bulk = new BulkDal();
+            DataTable users = new DataTable();
+            users.Columns.Add("User_Id", typeof(int));
+            users.Rows.Add(999999990);
+            bulk.CreateTransaction();
+            bulk.InsertUsers(users);
+            users.Rows[0]["User_Id"] = 999999999;
+            users.AcceptChanges();
+            users.Rows[0].Delete();
+            bulk.DeleteUsers(users);
+            bulk.RollBackTrans();
+            Assert.IsNull(new UserBL().GetUsersDetails(999999990));
+            Assert.IsNotNull(new UserBL().GetUsersDetails(999999999));
         }
         #endregion
     }

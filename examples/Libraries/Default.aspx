@@ -10,6 +10,9 @@
         <asp:Button ID="btnSqlError" runat="server" Text="Call a missing procedure" OnClick="btnSqlError_Click" />
         <asp:Button ID="btnArgumentError" runat="server" Text="Throw an ArgumentException" OnClick="btnArgumentError_Click" />
         <asp:Button ID="btnOtherError" runat="server" Text="Throw an untranslated exception" OnClick="btnOtherError_Click" />
+        <br />ID <asp:TextBox ID="txtSignIn" runat="server" Text="1000" />
+        <asp:Button ID="btnSignIn" runat="server" Text="Sign in" OnClick="btnSignIn_Click" />
+        <asp:Label ID="lblSignIn" runat="server" />
 
         <h3>Mail (BaseMail)</h3>
         Name <asp:TextBox ID="txtName" runat="server" Text="Dana" />

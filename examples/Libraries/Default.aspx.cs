@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Text;
 using System.Web;
+using System.Web.Security;
 using BraneTec;
 
 namespace Libraries
@@ -25,12 +26,22 @@ namespace Libraries
 
         protected void btnArgumentError_Click(object sender, EventArgs e)
         {
-            throw new ArgumentException("Unknown destination", "Destination");
+            throw new ArgumentException("Unknown destination: " + txtDestination.Text, "Destination");
         }
 
         protected void btnOtherError_Click(object sender, EventArgs e)
         {
             throw new InvalidOperationException("Nothing translates this exception.");
+        }
+
+        /// <summary>
+        /// A stand-in for the calling program's sign-in, with no password: the error page shows its
+        /// details to the logged-in user whose ID the database permits.
+        /// </summary>
+        protected void btnSignIn_Click(object sender, EventArgs e)
+        {
+            FormsAuthentication.SetAuthCookie(txtSignIn.Text, false);
+            lblSignIn.Text = HttpUtility.HtmlEncode("Signed in as " + txtSignIn.Text + ".");
         }
         #endregion
 

@@ -6,6 +6,9 @@ namespace Libraries
         protected global::System.Web.UI.WebControls.Button btnSqlError;
         protected global::System.Web.UI.WebControls.Button btnArgumentError;
         protected global::System.Web.UI.WebControls.Button btnOtherError;
+        protected global::System.Web.UI.WebControls.TextBox txtSignIn;
+        protected global::System.Web.UI.WebControls.Button btnSignIn;
+        protected global::System.Web.UI.WebControls.Label lblSignIn;
         protected global::System.Web.UI.WebControls.TextBox txtName;
         protected global::System.Web.UI.WebControls.TextBox txtFrom;
         protected global::System.Web.UI.WebControls.TextBox txtTo;

@@ -252,8 +252,8 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// The rows of a bulk load (COLMETADATA, then ROW tokens) go into the table that "insert
-        /// bulk" named, matched by position, in one PostgreSQL transaction: a row that fails stores
-        /// none.
+        /// bulk" named, matched by position, in one PostgreSQL transaction, or under a savepoint of
+        /// the client's open one: a row that fails stores none.
         /// </summary>
         private byte[] BulkLoad(byte[] payload)
         {
@@ -274,7 +274,9 @@ namespace SqlServerStandIn
             sql.Append(values).Append(")");
 
             TokenWriter w = new TokenWriter();
-            NpgsqlTransaction transaction = _pg.BeginTransaction();
+            NpgsqlTransaction transaction = _transaction ?? _pg.BeginTransaction();
+            if (_transaction != null)
+                _transaction.Save("bulk");
             int rows = 0;
             try
             {
@@ -287,12 +289,18 @@ namespace SqlServerStandIn
                         rows += cmd.ExecuteNonQuery();
                     }
                 }
-                transaction.Commit();
+                if (_transaction != null)
+                    _transaction.Release("bulk");
+                else
+                    transaction.Commit();
                 w.Done(0xFD, 0x10, 0, rows);
             }
             catch (PostgresException ex)
             {
-                transaction.Rollback();
+                if (_transaction != null)
+                    _transaction.Rollback("bulk");
+                else
+                    transaction.Rollback();
                 w.Error(50000, 16, ex.MessageText);
                 w.Done(0xFD, 0x02, 0, 0);
             }

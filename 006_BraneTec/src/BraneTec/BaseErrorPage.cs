@@ -197,11 +197,14 @@ namespace BraneTec
 #endregion
         /// <summary>
         /// This method checks if the current user has permission to view this
-        /// page
+        /// page: the logged-in user types his own ID, and the database is asked about it
         /// </summary>
         /// <returns></returns>
         private bool CheckIsPermittedViewDetails()
         {
+            if (_txtPassword.Text != User.Identity.Name)
+                return false;
+
             SqlConnection myConnection = new SqlConnection();
             myConnection.ConnectionString = ConfigurationManager.AppSettings["UsersConnectionString"];
 
@@ -334,7 +337,7 @@ namespace BraneTec
 
             lblTitleMessage.Text = "ExceptionMessage :  ";
             lblTitleMessage.ForeColor = Color.Maroon;
-            lblMessage.Text = ErrorObject.Exception.Message;
+            lblMessage.Text = Server.HtmlEncode(ErrorObject.Exception.Message);
             lblMessage.ForeColor = Color.Navy;
             ttcell1.Controls.Add(this.lblTitleMessage);
             ttcell1.Controls.Add(this.lblMessage);
@@ -384,7 +387,7 @@ namespace BraneTec
            ttcell5.HorizontalAlign = HorizontalAlign.Left;
             lblTitleStackTrack.Text = "StackTrace :  ";
             lblTitleStackTrack.ForeColor = Color.Maroon;
-            lblStackTrack.Text = ErrorObject.Exception.StackTrace;
+            lblStackTrack.Text = Server.HtmlEncode(ErrorObject.Exception.StackTrace);
             ttcell5.Controls.Add(this.lblTitleStackTrack);
             ttcell5.Controls.Add(this.lblStackTrack);
             ttrow5.Cells.Add(ttcell5);
@@ -403,7 +406,7 @@ namespace BraneTec
             tblUserMessagesTable.Width = new Unit(500, UnitType.Pixel);
 
             TableCell tcMainException = new TableCell();
-            _lblMainException.Text = ErrorObject.MainMessage;
+            _lblMainException.Text = Server.HtmlEncode(ErrorObject.MainMessage);
             tcMainException.HorizontalAlign = HorizontalAlign.Right;
             tcMainException.VerticalAlign = VerticalAlign.Bottom;
             tcMainException.ColumnSpan = 2;
@@ -418,7 +421,7 @@ namespace BraneTec
             tcSystemExceptionImage.Width = new Unit(20, UnitType.Pixel);
 
             TableCell tcSystemException = new TableCell();
-            _lblSystemException.Text = ErrorObject.GetSystemExceptionMessage();
+            _lblSystemException.Text = Server.HtmlEncode(ErrorObject.GetSystemExceptionMessage());
             tcSystemException.HorizontalAlign = HorizontalAlign.Right;
             tcSystemException.VerticalAlign = VerticalAlign.Bottom;
             tcSystemException.Height = new Unit(50, UnitType.Pixel);

@@ -81,6 +81,10 @@ namespace BraneTec
             {
                 throw new Exception(ERROR_MESSAGE, ex);
             }
+            finally
+            {
+                smtp.Dispose();
+            }
         }
 
         /// <summary>
@@ -128,7 +132,9 @@ namespace BraneTec
             }
             
             mail.Priority = MailPriority;
-            SendMail(mail);
+            // Disposing the message releases its attachments' streams too.
+            using (mail)
+                SendMail(mail);
         }
         #endregion
 

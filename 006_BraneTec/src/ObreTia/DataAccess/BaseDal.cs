@@ -83,7 +83,8 @@ namespace ObreTia.DataAccess
         }
 
         /// <summary>
-        /// Uses the shared con field, so it must already be assigned.
+        /// Uses the shared con field, so it must already be assigned. After CreateTransaction the
+        /// transaction is begun on it, as CreateConnection does on a new connection.
         /// </summary>
         protected void OpenConnection()
         {
@@ -95,6 +96,9 @@ namespace ObreTia.DataAccess
             {
                 throw new Exception(ERROR_MESSAGE, e);
             }
+
+            if (_useTransaction && _trans == null)
+                _trans = con.BeginTransaction(IsolationLevel.ReadCommitted);
         }
         #endregion
 
@@ -142,7 +146,8 @@ namespace ObreTia.DataAccess
                 else
                     cmd.Connection = CreateConnection();
             }
-
+            if (_trans != null)
+                cmd.Transaction = _trans;
 
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataSet ds = new DataSet();
@@ -181,15 +186,16 @@ namespace ObreTia.DataAccess
                 else
                     cmd.Connection = CreateConnection();
             }
-
+            if (_trans != null)
+                cmd.Transaction = _trans;
 
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataSet ds = new DataSet();
-            // FillSchema creates the columns ahead of Fill; SetDateTimeMode needs them to exist.
-            da.FillSchema(ds, SchemaType.Source);
-            BaseUtilities.SetDateTimeMode(ds, DataSetDateTime.Utc);
             try
             {
+                // FillSchema creates the columns ahead of Fill; SetDateTimeMode needs them to exist.
+                da.FillSchema(ds, SchemaType.Source);
+                BaseUtilities.SetDateTimeMode(ds, DataSetDateTime.Utc);
                 da.Fill(ds);
                 return ds;
             }
@@ -217,7 +223,8 @@ namespace ObreTia.DataAccess
                 else
                     cmd.Connection = CreateConnection();
             }
-
+            if (_trans != null)
+                cmd.Transaction = _trans;
 
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
@@ -249,9 +256,9 @@ namespace ObreTia.DataAccess
             else
                 cmd.Connection = CreateConnection();
 
-            // The bulk copy uses the con field rather than the command's connection and is not
-            // given _trans, so it runs outside any open transaction.
-            SqlBulkCopy bulkCopy = new SqlBulkCopy(con);
+            // The bulk copy uses the con field rather than the command's connection, inside the open
+            // transaction if there is one.
+            SqlBulkCopy bulkCopy = new SqlBulkCopy(con, SqlBulkCopyOptions.Default, _trans);
             bulkCopy.DestinationTableName = tableName;
             try
             {
@@ -426,14 +433,15 @@ namespace ObreTia.DataAccess
         }
 
         /// <summary>
-        /// Clears both fields so the next CreateConnection opens a fresh, non-transactional
-        /// connection.
+        /// Clears both fields and closes the transaction's connection, so the next call opens a
+        /// fresh, non-transactional connection.
         /// </summary>
         private void DisposeTrans()
         {
             _trans.Dispose();
             _trans = null;
             _useTransaction = false;
+            CloseConnection();
         }
         #endregion
 
@@ -455,7 +463,9 @@ namespace ObreTia.DataAccess
                 updateCmd.Connection = CreateConnection();
             if (deleteCmd != null && deleteCmd.Connection == null)
                 deleteCmd.Connection = CreateConnection();
-
+            foreach (SqlCommand cmd in new SqlCommand[] { insertCmd, updateCmd, deleteCmd })
+                if (cmd != null && _trans != null)
+                    cmd.Transaction = _trans;
 
             try
             {
