@@ -48,6 +48,7 @@ namespace cPoolUnitTests
         public void WorkCalPadsItsWeeksAndPostsADayClick()
         {
             WebSession web = Open();
+            Assert.AreEqual(1, Regex.Matches(web.Html, "id=\"calMonth_Month\"").Count);
             // April 2026 starts on a Wednesday (day 4) and ends on a Thursday (day 5).
             StringAssert.Matches(web.Html, new Regex("(<td id=\"calMonth_tdDay[0-2]\" class=\"padding\">&nbsp;</td>){3}<td id=\"calMonth_tdDay3\"[^>]*>01/04/2026"));
             StringAssert.Matches(web.Html, new Regex(">30/04/2026</td>(<td id=\"calMonth_tdDay3[34]\" class=\"padding\">&nbsp;</td>){2}\\s*</tr>"));
@@ -64,7 +65,7 @@ namespace cPoolUnitTests
             StringAssert.Contains(web.Html, "src='/examples/Libraries/JS/popcalendar_en-US.js'");
             StringAssert.Contains(web.Html, "onclick=\"javascript:popUpCalendar(this, document.all.txtDate,&#39;dd/mm/yyyy&#39;,25,-20,");
             StringAssert.Matches(web.Html, new Regex("maxlength=\"10\" name=\"txtDate\"[^>]*onblur=\"CheckDateFormat\\(this\\)\""));
-            StringAssert.Matches(web.Html, new Regex("maxlength=\"5\" name=\"txtTime\"[^>]*onblur=\"CheckTime\\(this\\)\""));
+            StringAssert.Matches(web.Html, new Regex("value=\"\\d\\d:\\d\\d\" maxlength=\"5\" name=\"txtTime\"[^>]*onblur=\"CheckTime\\(this\\)\""));
 
             web.Post(new Dictionary<string, string> { { "txtDate", "15/04/2026" }, { "btnDate", "Read the date" } });
             Assert.AreEqual("2026-04-15", web.Text("lblDate"));

@@ -380,7 +380,7 @@ namespace NorroVel
                     }
                 }
                 else
-                    result = val.ToString();
+                    result = Convert.ToString(val);
                 return result;
             }
 

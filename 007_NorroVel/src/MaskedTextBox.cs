@@ -15,6 +15,12 @@ namespace NorroVel
 		private BRARITIXKlali.Enums.MaskedTextBoxType	    _maskType = BRARITIXKlali.Enums.MaskedTextBoxType.Time;
 		private	string									_src  = "Script/DateTimeMask.js";
 		private DateTime								_dateValue = DateTime.MinValue;
+
+		public MaskedTextBox()
+		{
+			// The default Time mask has its length as if MaskType had been assigned.
+			this.MaxLength = 5;
+		}
 		
 		[DefaultValue(typeof(BRARITIXKlali.Enums.MaskedTextBoxType),"Time")]
 		public BRARITIXKlali.Enums.MaskedTextBoxType MaskType
@@ -27,8 +33,8 @@ namespace NorroVel
 			{	
 				this._maskType = value;
 				
-				// MaxLength is set only when MaskType is assigned; Numeric leaves the current
-				// MaxLength unchanged.
+				// MaxLength follows each MaskType assigned; Numeric leaves the current MaxLength
+				// unchanged.
 				if(_maskType == BRARITIXKlali.Enums.MaskedTextBoxType.Time)
 					this.MaxLength = 5;
 
@@ -141,6 +147,7 @@ namespace NorroVel
 				this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MASKED_TEXTBOX_SCRIPT", 
 					" <script language='javascript' src='"+ Src + "'></script>");
 			}
+			base.OnPreRender(e);
 		}
 
  		protected override void Render(HtmlTextWriter writer)

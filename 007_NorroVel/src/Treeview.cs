@@ -53,6 +53,9 @@ namespace NorroVel
         public void OpenToSelectedValue(string selectedValue)
         {
             TreeNode node = this.FindNode(selectedValue);
+            // Nothing is opened when the path matches no node.
+            if (node == null)
+                return;
             TreeNode parentNode = node.Parent;
 
             // Expands every ancestor up to the root, whose Parent is null, so the node is visible.
@@ -71,6 +74,8 @@ namespace NorroVel
         public void OpenToPaintValue(string selectedValue, bool firstSelectedNode) 
         {
             TreeNode node = this.FindNode(selectedValue);
+            if (node == null)
+                return;
             TreeNode parentNode = node.Parent;
 
             while (parentNode != null)

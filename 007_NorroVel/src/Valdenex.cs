@@ -17,6 +17,7 @@ namespace NorroVel
             // folder comes from the build configuration rather than from markup.
             AssemblyConfigurationAttribute[] assemblies = this.GetType().Assembly.GetCustomAttributes(typeof(AssemblyConfigurationAttribute), true) as AssemblyConfigurationAttribute[];
             HTCFolder = assemblies[0].Configuration;
+            base.OnInit(e);
         }
         protected override void Render(HtmlTextWriter writer)
         {

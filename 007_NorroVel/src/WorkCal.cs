@@ -35,9 +35,11 @@ namespace NorroVel
             {
                 _workMonth = value;
 
-                // Resets cell numbering so cell IDs restart from tdDay0 when the data is rebound.
+                // Resets cell numbering so cell IDs restart from tdDay0 when the data is rebound,
+                // and builds the month once in place of any month built before.
                 _cellNum = 0;
-                CreateChildControls();
+                ChildControlsCreated = false;
+                EnsureChildControls();
             }            
         }
 

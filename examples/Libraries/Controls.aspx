@@ -29,7 +29,7 @@
         <h3>DatePicker and MaskedTextBox</h3>
         Date <nv:MaskedTextBox ID="txtDate" runat="server" MaskType="ShortDate" Src="/Script/DateTimeMask.js" />
         <nv:DatePicker ID="dpDate" runat="server" DateControl="txtDate" ShowTarget="Inline" />
-        Time <nv:MaskedTextBox ID="txtTime" runat="server" MaskType="Time" Src="/Script/DateTimeMask.js" />
+        Time <nv:MaskedTextBox ID="txtTime" runat="server" MaskType="Time" Src="/Script/DateTimeMask.js" OnPreRender="txtTime_PreRender" />
         <asp:Button ID="btnDate" runat="server" Text="Read the date" OnClick="btnDate_Click" />
         <asp:Label ID="lblDate" runat="server" />
 

@@ -15,7 +15,7 @@ namespace Libraries
         protected override void OnInit(EventArgs e)
         {
             // The month is built again on every request, so that a clicked day is found on postback.
-            calMonth.GetMonthData = GetMonth;
+            calMonth.DataSource = GetMonth();
             base.OnInit(e);
         }
 
@@ -72,6 +72,15 @@ namespace Libraries
         {
             if (e.Row.RowType == DataControlRowType.Footer)
                 e.Row.Cells[0].Text = "Footer";
+        }
+
+        /// <summary>
+        /// The time box shows the time of the request until one is typed.
+        /// </summary>
+        protected void txtTime_PreRender(object sender, EventArgs e)
+        {
+            if (txtTime.Text == "")
+                txtTime.Text = DateTime.Now.ToString("HH:mm");
         }
 
         protected void calMonth_WorkDayCreated(object sender, WorkDayCreatedEventArgs e)
