@@ -24,8 +24,12 @@ namespace CPool
                     cPoolHeader.Visible = false;
                 if (Int32.TryParse(userId, out trip))// the other users details
                     cPoolHeader.Visible = false;
-                User user = userBL.GetUsersDetails(int.Parse(Page.User.Identity.Name));
-                lblUserName.Text = user.UserFirstName + " " + user.UserLastName;
+                // A visitor who is not logged in (registering) has no name to show.
+                if (Page.User.Identity.IsAuthenticated)
+                {
+                    User user = userBL.GetUsersDetails(int.Parse(Page.User.Identity.Name));
+                    lblUserName.Text = user.UserFirstName + " " + user.UserLastName;
+                }
             }
         }
 

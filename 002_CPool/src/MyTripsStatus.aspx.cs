@@ -310,6 +310,8 @@ namespace CPool
             switch (Convert.ToInt32(this.ViewState["TripAction"]))
             {
                 case (int)enmTripAction.Offering:
+                    // The matches of another trip may be kept from an earlier click.
+                    this.ViewState["_listMatch"] = null;
                     FillObjectMatchList(trip.TripId);
                     if (_listMatch == null)
                     {

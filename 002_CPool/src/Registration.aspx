@@ -18,8 +18,8 @@
         <tr><td>Default destination</td><td><asp:DropDownList ID="ddlDefaultDest" runat="server" /></td></tr>
         <tr><td>Leaving from</td><td><asp:TextBox ID="txtTimeFrom" runat="server" MaxLength="5" /></td></tr>
         <tr><td>Leaving till</td><td><asp:TextBox ID="txtTimeTill" runat="server" MaxLength="5" /></td></tr>
-        <tr><td>Password</td><td><asp:TextBox ID="txtPassword" runat="server" /></td></tr>
-        <tr><td>Confirm password</td><td><asp:TextBox ID="txtConfirmPW" runat="server" /></td></tr>
+        <tr><td>Password</td><td><asp:TextBox ID="txtPassword" runat="server" TextMode="Password" /></td></tr>
+        <tr><td>Confirm password</td><td><asp:TextBox ID="txtConfirmPW" runat="server" TextMode="Password" /></td></tr>
     </table>
     <asp:Button ID="BtnSave" runat="server" Text="Save" OnClick="BtnSave_Click" />
     <asp:Button ID="BtnCancel" runat="server" Text="Cancel" OnClientClick="CloseWindow(); return false;" />

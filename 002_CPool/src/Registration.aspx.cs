@@ -57,7 +57,8 @@ namespace CPool
                     try
                     {
                         _userId = Convert.ToInt32(Request.QueryString["UserId"]);
-                        if (Request.QueryString["Login"] != null && Request.QueryString["Login"] == "1")
+                        // Only the logged-in user's own details open for editing.
+                        if (Request.QueryString["Login"] != null && Request.QueryString["Login"] == "1" && User.Identity.Name == _userId.ToString())
                             EnableControls(true);
                         else
                             EnableControls(false);
@@ -71,7 +72,7 @@ namespace CPool
             }
             else
             {
-                if (User != null)
+                if (User != null && User.Identity.IsAuthenticated)
                     _userId = Int32.Parse(User.Identity.Name);
                 else
                     _userId = 0;
@@ -177,7 +178,13 @@ namespace CPool
                 return false;
             }
             _user.DefaultDestination = (ddlDefaultDest.SelectedValue != "") ? Convert.ToInt32(ddlDefaultDest.SelectedValue) : 0;
-            _user.DefaultPlacesAvailble = (txtFreeChairs.Text != "") ? Convert.ToInt32(txtFreeChairs.Text) : 0;
+            Int32 iFreeChairs = 0;
+            if (txtFreeChairs.Text != "" && !int.TryParse(txtFreeChairs.Text, out iFreeChairs))
+            {
+                lblMessage.Text = "Free seats have to contain numbers only.";
+                return false;
+            }
+            _user.DefaultPlacesAvailble = iFreeChairs;
             _user.DefaultTimeSpanFrom = txtTimeFrom.Text;
             _user.DefaultTimeSpanTill = txtTimeTill.Text;
             _user.UserPassword = txtPassword.Text;
@@ -191,6 +198,12 @@ namespace CPool
                 return;
             if ((_user.UserId != 0))
             {
+                // A stored user's details are saved only by that user, logged in.
+                if (_userBL.GetUsersDetails(_user.UserId) != null && User.Identity.Name != _user.UserId.ToString())
+                {
+                    lblMessage.Text = "This ID belongs to another user.";
+                    return;
+                }
                 if ((_userBL.UpdateUsersDetails(_user)))
                 {
                     BtnCancel.Text = "Close";
@@ -199,7 +212,7 @@ namespace CPool
                 }
                 else
                 {
-                    BtnCancel.OnClientClick = "Cancel";
+                    BtnCancel.Text = "Cancel";
                     BtnCancel.OnClientClick = "CloseWindow()";
                     lblMessage.Text = "Your data wasn't updated.";
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Security.Cryptography;
 using CPoolDAL;
 using CPoolEntities;
 
@@ -9,6 +10,13 @@ namespace CPoolBL
     {
         UsersDal _dal = new UsersDal();
         CommonDal _dalCommon = new CommonDal();
+
+        /// <summary>
+        /// A password is stored as its salt and its PBKDF2 hash, both in Base64: "salt:hash".
+        /// </summary>
+        private const int SALT_BYTES = 16;
+        private const int HASH_BYTES = 32;
+        private const int HASH_ITERATIONS = 10000;
 
         /// <summary>
         /// It calls UsersDal for getting user details for specified user id
@@ -25,6 +33,9 @@ namespace CPoolBL
                 return null;
         }
 
+        /// <summary>
+        /// Checks the password against the hash that UpdateUsersDetails stored.
+        /// </summary>
         public bool CheckUser(int userId, string userPassword)
         {
             User _userEntity = GetUsersDetails(userId);
@@ -33,7 +44,7 @@ namespace CPoolBL
                 return false;
             else
             {
-                if (_userEntity.UserPassword.Trim().Equals(userPassword))
+                if (IsPasswordOf(_userEntity.UserPassword.Trim(), userPassword))
                     return true;
                 else
                     return false;
@@ -45,14 +56,58 @@ namespace CPoolBL
             return _dalCommon.GetDestination();
         }
 
+        /// <summary>
+        /// Stores the user with the hash of its password; an empty password keeps the one that a
+        /// stored user has.
+        /// </summary>
         public bool UpdateUsersDetails(User user)
         {
-            return _dal.UpdateUserDetails(user);
+            User _stored = GetUsersDetails(user.UserId);
+            string _password = user.UserPassword;
+            user.UserPassword = (string.IsNullOrEmpty(_password) && _stored != null) ? _stored.UserPassword : HashPassword(_password);
+            try
+            {
+                return _dal.UpdateUserDetails(user);
+            }
+            finally
+            {
+                user.UserPassword = _password;
+            }
         }
 
         public bool DeleteUser( int userID )
         {
             return _dal.DeleteUser(userID);
+        }
+
+        private static string HashPassword(string password)
+        {
+            byte[] salt = new byte[SALT_BYTES];
+            using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+                random.GetBytes(salt);
+            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(DeriveHash(password, salt));
+        }
+
+        private static byte[] DeriveHash(string password, byte[] salt)
+        {
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(password, salt, HASH_ITERATIONS))
+                return pbkdf2.GetBytes(HASH_BYTES);
+        }
+
+        /// <summary>
+        /// Compares every byte of the two hashes, so the time taken does not tell where they differ.
+        /// </summary>
+        private static bool IsPasswordOf(string storedPassword, string password)
+        {
+            string[] parts = storedPassword.Split(':');
+            if (parts.Length != 2)
+                return false;
+            byte[] expected = Convert.FromBase64String(parts[1]);
+            byte[] actual = DeriveHash(password, Convert.FromBase64String(parts[0]));
+            int difference = expected.Length ^ actual.Length;
+            for (int i = 0; i < expected.Length && i < actual.Length; i++)
+                difference |= expected[i] ^ actual[i];
+            return difference == 0;
         }
 
 

@@ -180,6 +180,8 @@ namespace cPoolUnitTests
 
             Assert.IsNotNull(user, "failed to get user from DB.");
             Assert.IsTrue(flag, "failed to check user password.");
+            Assert.IsFalse(userbl.CheckUser(999999999, "99999999"), "a wrong password passed the check.");
+            Assert.AreNotEqual("999999999", user.UserPassword.Trim(), "the password is stored as it was typed.");
         }
 
         #endregion Functions

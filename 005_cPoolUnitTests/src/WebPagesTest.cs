@@ -88,6 +88,8 @@ namespace cPoolUnitTests
         public void RegistrationStoresANewUserAndChecksItsFields()
         {
             WebSession web = new WebSession();
+            web.Get("Registration.aspx");
+            StringAssert.Contains(web.Html, "txtLName");
             web.Get("Registration.aspx?UserId=");
             Dictionary<string, string> fields = new Dictionary<string, string> {
                 { web.NameOf("txtLName"), "Newman" }, { web.NameOf("txtFName"), "Nina" }, { web.NameOf("txtId"), "12a" },
@@ -102,11 +104,21 @@ namespace cPoolUnitTests
             web.Post(fields);
             Assert.AreEqual("Please enter a legal email address.", web.Text("lblMessage"));
             fields[web.NameOf("txtEAddress")] = "nina@example.com";
+            fields[web.NameOf("txtFreeChairs")] = "two";
+            web.Post(fields);
+            Assert.AreEqual("Free seats have to contain numbers only.", web.Text("lblMessage"));
+            fields[web.NameOf("txtFreeChairs")] = "2";
+            fields[web.NameOf("txtId")] = DRIVER.ToString();
+            web.Post(fields);
+            Assert.AreEqual("This ID belongs to another user.", web.Text("lblMessage"));
+            Assert.AreEqual("Last", _userBL.GetUsersDetails(DRIVER).UserLastName);
+            fields[web.NameOf("txtId")] = NEW_USER.ToString();
             web.Post(fields);
             StringAssert.StartsWith(web.Text("lblMessage"), "Your data was saved succesfully.");
 
             Assert.IsTrue(_userBL.CheckUser(NEW_USER, "secret"));
             Assert.AreEqual("Newman", _userBL.GetUsersDetails(NEW_USER).UserLastName);
+            Assert.AreEqual(2, _userBL.GetUsersDetails(NEW_USER).DefaultPlacesAvailble);
         }
 
         [TestMethod]
@@ -115,9 +127,10 @@ namespace cPoolUnitTests
             WebSession web = Login(DRIVER, "pw");
             web.Get("Registration.aspx");
             StringAssert.Contains(web.Html, "value=\"First" + DRIVER + "\"");
+            Assert.IsFalse(web.Html.Contains("value=\"pw\""));
             web.Post(new Dictionary<string, string> { { web.NameOf("txtLName"), "Changed" }, { web.NameOf("BtnSave"), "Save" } });
             Assert.AreEqual("Changed", _userBL.GetUsersDetails(DRIVER).UserLastName);
-            Assert.AreEqual("pw", _userBL.GetUsersDetails(DRIVER).UserPassword);
+            Assert.IsTrue(_userBL.CheckUser(DRIVER, "pw"));
         }
 
         [TestMethod]
@@ -128,6 +141,11 @@ namespace cPoolUnitTests
             StringAssert.Matches(web.Html, new System.Text.RegularExpressions.Regex("<input[^>]*value=\"First" + PASSENGER + "\"[^>]*disabled"));
             Assert.IsNull(web.Text("lblUserName"));
             web.Get("Registration.aspx?UserId=" + PASSENGER + "&Login=1");
+            StringAssert.Matches(web.Html, new System.Text.RegularExpressions.Regex("<input[^>]*value=\"First" + PASSENGER + "\"[^>]*disabled"));
+            web.Post(new Dictionary<string, string> { { web.NameOf("txtLName"), "Changed" }, { web.NameOf("txtId"), PASSENGER.ToString() },
+                { web.NameOf("txtCPhone"), "050-1234567" }, { web.NameOf("txtEAddress"), "a@b.c" }, { web.NameOf("BtnSave"), "Save" } });
+            Assert.AreEqual("Last", _userBL.GetUsersDetails(PASSENGER).UserLastName);
+            web.Get("Registration.aspx?UserId=" + DRIVER + "&Login=1");
             StringAssert.DoesNotMatch(web.Html, new System.Text.RegularExpressions.Regex("<input[^>]*disabled"));
             web.Get("Registration.aspx?UserId=abc");
             Assert.AreEqual("Username has wrong format.", web.Text("lblMessage"));
@@ -208,6 +226,12 @@ namespace cPoolUnitTests
             PostBack(web, "lnbDestinaion");
             PostBack(web, "cbxJoin", tick: true);
             Assert.AreEqual("There is no available seats.Sorry", web.Text("lblMessage"));
+
+            Trip unmatched = InsertTrip(DRIVER, enmTripAction.Offering, "10:00", "");
+            web.Get("MyTripsStatus.aspx?TripAction=1");
+            PostBack(web, "lnbDestinaion");
+            PostBack(web, "lnbDelete", 1);
+            Assert.IsNull(_tripBL.GetTripDetails(unmatched.TripId));
         }
 
         [TestMethod]
