@@ -62,9 +62,9 @@ namespace CPoolBL
         /// </summary>
         public bool UpdateUsersDetails(User user)
         {
-            User _stored = GetUsersDetails(user.UserId);
             string _password = user.UserPassword;
-            user.UserPassword = (string.IsNullOrEmpty(_password) && _stored != null) ? _stored.UserPassword : HashPassword(_password);
+            User _stored = string.IsNullOrEmpty(_password) ? GetUsersDetails(user.UserId) : null;
+            user.UserPassword = (_stored != null) ? _stored.UserPassword : HashPassword(_password);
             try
             {
                 return _dal.UpdateUserDetails(user);

@@ -189,6 +189,7 @@ namespace cPoolUnitTests
             users.Rows.Add(999999990);
             bulk.CreateTransaction();
             bulk.InsertUsers(users);
+            // The same table, its row now standing for the stored 999999999, marks that user deleted.
             users.Rows[0]["User_Id"] = 999999999;
             users.AcceptChanges();
             users.Rows[0].Delete();

@@ -463,9 +463,12 @@ namespace ObreTia.DataAccess
                 updateCmd.Connection = CreateConnection();
             if (deleteCmd != null && deleteCmd.Connection == null)
                 deleteCmd.Connection = CreateConnection();
-            foreach (SqlCommand cmd in new SqlCommand[] { insertCmd, updateCmd, deleteCmd })
-                if (cmd != null && _trans != null)
-                    cmd.Transaction = _trans;
+            if (insertCmd != null && _trans != null)
+                insertCmd.Transaction = _trans;
+            if (updateCmd != null && _trans != null)
+                updateCmd.Transaction = _trans;
+            if (deleteCmd != null && _trans != null)
+                deleteCmd.Transaction = _trans;
 
             try
             {
