@@ -39,7 +39,7 @@ DO $$BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'cpool') THEN
     CREATE ROLE cpool LOGIN PASSWORD 'cpool'; END IF; END$$;
 CREATE DATABASE cpool OWNER cpool;
 SQL
-PGPASSWORD=cpool psql -h 127.0.0.1 -U cpool -d cpool -v ON_ERROR_STOP=1 -q -f "$ROOT/002_CPool/src/App_Data/CPool.sql"
+PGPASSWORD=cpool psql -h 127.0.0.1 -U cpool -d cpool -v ON_ERROR_STOP=1 -q -f "$ROOT/CPool/App_Data/CPool.sql"
 
 dotnet build "$ROOT/CPool.sln" -nologo -v q
 

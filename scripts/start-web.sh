@@ -6,7 +6,7 @@ sed -e "s|@RUN@|$RUN|g" -e "s|@ROOT@|$ROOT|g" "$ROOT/conf/nginx.conf" >"$RUN/ngi
 if [ -f "$RUN/fastcgi.pid" ]; then kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true; fi
 if [ -f "$RUN/nginx.pid" ]; then kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true; sleep 1; fi
 (cd "$ROOT" && exec nohup fastcgi-mono-server4 \
-    "/applications=/:$ROOT/002_CPool/src,/examples/Libraries:$ROOT/examples/Libraries" \
+    "/applications=/:$ROOT/CPool,/examples/Libraries:$ROOT/examples/Libraries" \
     /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1) &
 echo $! >"$RUN/fastcgi.pid"
 if [ -f "$RUN/smtp.pid" ]; then kill "$(cat "$RUN/smtp.pid")" 2>/dev/null || true; fi
