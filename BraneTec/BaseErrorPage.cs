@@ -64,13 +64,13 @@ namespace BraneTec
         private Label lblTitleExceptionName = new Label();
         private Label lblTitleErrorNum = new Label();
         private Label lblTitlePageName = new Label();
-        private Label lblTitleStackTrack = new Label();
+        private Label lblTitleStackTrace = new Label();
 
         private Label lblMessage = new Label();
         private Label lblExceptionName = new Label();
         private Label lblErrorNum = new Label();
         private Label lblPageName = new Label();
-        private Label lblStackTrack = new Label();
+        private Label lblStackTrace = new Label();
 
         private Label lblIsNotPermittedMessage = new Label();
 
@@ -181,11 +181,10 @@ namespace BraneTec
         
         private object DeserializeToAnObject(object obj, string str)
         {
-            XmlSerializer sOut = new XmlSerializer(obj.GetType());
+            XmlSerializer serializer = new XmlSerializer(obj.GetType());
             MemoryStream ms = new MemoryStream(StringToUTF8ByteArray(str));
-            XmlTextWriter xmlTextWriter = new XmlTextWriter(ms, Encoding.UTF8);
 
-            return sOut.Deserialize(ms);
+            return serializer.Deserialize(ms);
         }
         
         private byte[] StringToUTF8ByteArray(String pXmlString)
@@ -326,10 +325,10 @@ namespace BraneTec
 
         private Table CreateExceptionDetailTable()
         {
-           Table _tableDetails = new Table();
-           _tableDetails.Font.Name = "Arial";
-           _tableDetails.Font.Size = new FontUnit(12, UnitType.Pixel);
-            _tableDetails.Width = new Unit(850, UnitType.Pixel);
+           Table tblDetails = new Table();
+           tblDetails.Font.Name = "Arial";
+           tblDetails.Font.Size = new FontUnit(12, UnitType.Pixel);
+            tblDetails.Width = new Unit(850, UnitType.Pixel);
 
             TableRow ttrow1 = new TableRow();
             TableCell ttcell1 = new TableCell();
@@ -342,7 +341,7 @@ namespace BraneTec
             ttcell1.Controls.Add(this.lblTitleMessage);
             ttcell1.Controls.Add(this.lblMessage);
             ttrow1.Cells.Add(ttcell1);
-            _tableDetails.Rows.Add(ttrow1);
+            tblDetails.Rows.Add(ttrow1);
 
             TableRow ttrow2 = new TableRow();
             TableCell ttcell2 = new TableCell();
@@ -354,7 +353,7 @@ namespace BraneTec
             ttcell2.Controls.Add(this.lblTitleExceptionName);
             ttcell2.Controls.Add(this.lblExceptionName);
             ttrow2.Cells.Add(ttcell2);
-            _tableDetails.Rows.Add(ttrow2);
+            tblDetails.Rows.Add(ttrow2);
 
            if (ErrorObject.SqlErrorNum != -1)
            {
@@ -368,7 +367,7 @@ namespace BraneTec
                ttcell3.Controls.Add(this.lblTitleErrorNum);
                ttcell3.Controls.Add(this.lblErrorNum);
                ttrow3.Cells.Add(ttcell3);
-               _tableDetails.Rows.Add(ttrow3);
+               tblDetails.Rows.Add(ttrow3);
             }
            TableRow ttrow4 = new TableRow();
            TableCell ttcell4 = new TableCell();
@@ -380,20 +379,20 @@ namespace BraneTec
             ttcell4.Controls.Add(this.lblTitlePageName);
             ttcell4.Controls.Add(this.lblPageName);
             ttrow4.Cells.Add(ttcell4);
-            _tableDetails.Rows.Add(ttrow4);
+            tblDetails.Rows.Add(ttrow4);
 
            TableRow ttrow5 = new TableRow();
            TableCell ttcell5 = new TableCell();
            ttcell5.HorizontalAlign = HorizontalAlign.Left;
-            lblTitleStackTrack.Text = "StackTrace :  ";
-            lblTitleStackTrack.ForeColor = Color.Maroon;
-            lblStackTrack.Text = Server.HtmlEncode(ErrorObject.Exception.StackTrace);
-            ttcell5.Controls.Add(this.lblTitleStackTrack);
-            ttcell5.Controls.Add(this.lblStackTrack);
+            lblTitleStackTrace.Text = "StackTrace :  ";
+            lblTitleStackTrace.ForeColor = Color.Maroon;
+            lblStackTrace.Text = Server.HtmlEncode(ErrorObject.Exception.StackTrace);
+            ttcell5.Controls.Add(this.lblTitleStackTrace);
+            ttcell5.Controls.Add(this.lblStackTrace);
             ttrow5.Cells.Add(ttcell5);
-            _tableDetails.Rows.Add(ttrow5);
+            tblDetails.Rows.Add(ttrow5);
            
-           return _tableDetails;
+           return tblDetails;
     }
 
         private Table CreateUserMessagesTable()
@@ -414,8 +413,8 @@ namespace BraneTec
             tcMainException.Controls.Add(_lblMainException);
 
             TableCell tcSystemExceptionImage = new TableCell();
-            System.Web.UI.WebControls.Image imgBlue = new System.Web.UI.WebControls.Image();
-            imgBlue.ImageUrl = "~/Images/ErrorPage/Siman_Kria_Green.jpg";
+            System.Web.UI.WebControls.Image imgSystemException = new System.Web.UI.WebControls.Image();
+            imgSystemException.ImageUrl = "~/Images/ErrorPage/Siman_Kria_Green.jpg";
             tcSystemExceptionImage.HorizontalAlign = HorizontalAlign.Right;
             tcSystemExceptionImage.VerticalAlign = VerticalAlign.Bottom;
             tcSystemExceptionImage.Width = new Unit(20, UnitType.Pixel);
@@ -427,12 +426,12 @@ namespace BraneTec
             tcSystemException.Height = new Unit(50, UnitType.Pixel);
             tcSystemException.Width = new Unit(480, UnitType.Pixel);
 
-            if (_lblSystemException.Text != "") tcSystemExceptionImage.Controls.Add(imgBlue);
+            if (_lblSystemException.Text != "") tcSystemExceptionImage.Controls.Add(imgSystemException);
             tcSystemException.Controls.Add(_lblSystemException);
 
             TableCell tcCustomExceptionImage = new TableCell();
-            System.Web.UI.WebControls.Image imgGreen = new System.Web.UI.WebControls.Image();
-            imgGreen.ImageUrl = "~/Images/ErrorPage/Siman_Kria_Blue.jpg";
+            System.Web.UI.WebControls.Image imgCustomException = new System.Web.UI.WebControls.Image();
+            imgCustomException.ImageUrl = "~/Images/ErrorPage/Siman_Kria_Blue.jpg";
             tcCustomExceptionImage.HorizontalAlign = HorizontalAlign.Right;
             tcCustomExceptionImage.VerticalAlign = VerticalAlign.Bottom;
             tcCustomExceptionImage.Width = new Unit(20, UnitType.Pixel);
@@ -445,7 +444,7 @@ namespace BraneTec
             tcCustomException.Height = new Unit(40, UnitType.Pixel);
             tcCustomException.ColumnSpan = 2;
 
-           if (_lblCustomException.Text != "") tcCustomExceptionImage.Controls.Add(imgGreen);
+           if (_lblCustomException.Text != "") tcCustomExceptionImage.Controls.Add(imgCustomException);
            tcCustomException.Controls.Add(_lblCustomException);
 
             trMainException.Cells.Add(tcMainException);

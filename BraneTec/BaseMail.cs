@@ -18,7 +18,7 @@ namespace BraneTec
     {
         public const string ERROR_MESSAGE = "äúøçùä ùâéàä áòú ùìéçú ãåàø àì÷èøåðé";
 
-        #region Member variablse declaration
+        #region Member variables declaration
 
         /// <summary>
         /// A private member of type List<Attachment>, for setting mail attachments
@@ -99,7 +99,6 @@ namespace BraneTec
             string emailXmlFilename = "";
             MailMessage mail = new MailMessage();
 
-            XmlDocument xDoc = new XmlDocument();
             // load the xml file
             if (ConfigurationManager.AppSettings[emailXmlKey] != null) emailXmlFilename = HttpContext.Current.Server.MapPath(ConfigurationManager.AppSettings[emailXmlKey]);
 

@@ -53,7 +53,7 @@ namespace BraneTec
             System.Web.HttpContext.Current.Server.ClearError();
             // App settings override the default error page URL only when the key exists.
             if (ConfigurationManager.AppSettings["ErrorPage"] != null)
-                ErrorPageUrl = ConfigurationManager.AppSettings["ErrorPage"];
+                _errorPageUrl = ConfigurationManager.AppSettings["ErrorPage"];
             if (ConfigurationManager.AppSettings["SqlErrorXML"] != null)
                 ErrorObject.SqlErrorXMLPath = ConfigurationManager.AppSettings["SqlErrorXML"];
 
@@ -64,7 +64,7 @@ namespace BraneTec
 
             // Transfer keeps the form and query values and ends the current response, so code
             // after it does not run.
-            System.Web.HttpContext.Current.Server.Transfer(ErrorPageUrl, true);
+            System.Web.HttpContext.Current.Server.Transfer(_errorPageUrl, true);
         }
 
         /// <summary>
@@ -79,12 +79,12 @@ namespace BraneTec
         /// <summary>
         /// The errorPageUrl.
         /// </summary>
-        private string ErrorPageUrl = "~//ErrorPage.aspx";
+        private string _errorPageUrl = "~//ErrorPage.aspx";
 
         /// <summary>
         /// The sqlErrorXMLPath.
         /// </summary>
-        private string SqlErrorXMLPath = @"~\BraritixXml\SqlError.xml";
+        private string _sqlErrorXMLPath = @"~\BraritixXml\SqlError.xml";
 
         /// <summary>
         /// The _errorObject.

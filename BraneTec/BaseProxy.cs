@@ -14,14 +14,8 @@ namespace BraneTec
     {
         protected override System.Net.WebResponse GetWebResponse(WebRequest request)
         {
-            string tmp = request.Headers["SOAPAction"];
-            string actionName;
-            char[] cs = new char[1];
-            cs[0] = '"';
-            string s = new Uri(tmp.Trim(cs)).LocalPath;
-            cs = new char[1];
-            cs[0] = '/';
-            actionName = s.TrimStart(cs);
+            string soapAction = request.Headers["SOAPAction"];
+            string actionName = new Uri(soapAction.Trim('"')).LocalPath.TrimStart('/');
 
             HttpContext.Current.Trace.Write("BRARITIXStatistics", "Before web service call: " + actionName);
             WebResponse retVal = base.GetWebResponse(request);

@@ -208,7 +208,6 @@ namespace RalbeNia
                 switch (node.Name)
                 {
                     case "SqlException":
-                        attribVal = "";
                         attribVal = attribs["ErrorNum"].Value;
                         // SqlErrorNum is set as a side effect even when this node's ErrorNum does
                         // not match, so it holds the number from the last SqlException node
@@ -222,8 +221,7 @@ namespace RalbeNia
                     default:
                         {
                             attribVal = "";
-                            System.Xml.XmlAttribute xmlA = null;
-                            xmlA = attribs["AttachedParameter"];
+                            System.Xml.XmlAttribute xmlA = attribs["AttachedParameter"];
                             //in case attribute not defined
                             if (xmlA != null)
                             {

@@ -31,8 +31,7 @@ namespace BraneTec.Factories
         /// </summary>
         public static DateTime GetDateTimeValue(object val)
         {
-            DateTime tmp = DateTime.MinValue;
-            return val == DBNull.Value ? tmp : (DateTime)val;
+            return val == DBNull.Value ? DateTime.MinValue : (DateTime)val;
         }
 
         public static bool GetBoolValue(object val)

@@ -129,7 +129,7 @@ namespace ObreTia.DataAccess
 
         #endregion
 
-        #region create SqlCommamad methods
+        #region create SqlCommand methods
 
         protected DataSet GetDataSet(SqlCommand cmd)
         {
@@ -297,8 +297,7 @@ namespace ObreTia.DataAccess
                 // All command helpers force StoredProcedure, so CommandText must be a procedure
                 // name.
                 cmd.CommandType = CommandType.StoredProcedure;
-                object o = cmd.ExecuteScalar();
-                return o;
+                return cmd.ExecuteScalar();
             }
             catch (Exception ex)
             {
@@ -334,8 +333,7 @@ namespace ObreTia.DataAccess
             try
             {
                 cmd.CommandType = CommandType.StoredProcedure;
-                object dr = cmd.ExecuteReader();
-                return dr;
+                return cmd.ExecuteReader();
             }
             catch (Exception ex)
             {

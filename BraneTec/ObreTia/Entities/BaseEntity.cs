@@ -73,8 +73,7 @@ namespace ObreTia.Entities
         [Obsolete("These methods were moved to the BaseFactory.", false)]
         protected static DateTime GetDateTimeValue(object val)
         {
-            DateTime tmp = DateTime.MinValue;
-            return val == DBNull.Value ? tmp: (DateTime)val;
+            return val == DBNull.Value ? DateTime.MinValue : (DateTime)val;
         }
 
         protected static bool GetBoolValue(object val)
