@@ -23,8 +23,8 @@ namespace NorroVel
         {
             // Value must parse as an Int32, and the number is re-printed before encoding, so "007"
             // becomes "7" and is written as "Nw==".
-            int temp = Convert.ToInt32(Value);
-            byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(temp.ToString());
+            int number = Convert.ToInt32(Value);
+            byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(number.ToString());
             string encoded_path = Convert.ToBase64String(encbuff);
 
             // Wraps the node text in a span that carries the encoded value, depth and

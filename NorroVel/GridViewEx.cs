@@ -109,9 +109,9 @@ namespace NorroVel
         {
             get{
 
-                GridViewRow bs =  base.FooterRow;
-                if (bs != null)
-                    return bs;
+                GridViewRow baseRow =  base.FooterRow;
+                if (baseRow != null)
+                    return baseRow;
 
                 return _footerRow2;
             }            
@@ -122,9 +122,9 @@ namespace NorroVel
             get
             {
 
-                GridViewRow bs = base.HeaderRow;
-                if (bs != null)
-                    return bs;
+                GridViewRow baseRow = base.HeaderRow;
+                if (baseRow != null)
+                    return baseRow;
 
                 return _headerRow2;
             }

@@ -9,14 +9,13 @@ namespace NorroVel
     public class Valdenex: TextBox
     {
         public string HTCFolder, AA;
-        string aa; 
 
         protected override void OnInit(EventArgs e)
         {    
             // Takes the first AssemblyConfigurationAttribute of this control's assembly, so the
             // folder comes from the build configuration rather than from markup.
-            AssemblyConfigurationAttribute[] assemblies = this.GetType().Assembly.GetCustomAttributes(typeof(AssemblyConfigurationAttribute), true) as AssemblyConfigurationAttribute[];
-            HTCFolder = assemblies[0].Configuration;
+            AssemblyConfigurationAttribute[] configurations = this.GetType().Assembly.GetCustomAttributes(typeof(AssemblyConfigurationAttribute), true) as AssemblyConfigurationAttribute[];
+            HTCFolder = configurations[0].Configuration;
             base.OnInit(e);
         }
         protected override void Render(HtmlTextWriter writer)

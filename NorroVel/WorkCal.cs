@@ -70,7 +70,7 @@ namespace NorroVel
         private void AddHeaderRow()
         {
             TableRow tr = new TableRow();
-            tr.ID = "tr" + _rowNum++;;
+            tr.ID = "tr" + _rowNum++;
             for (int i = 1; i <= 7; i++)
             {
                 TableCell td = new TableCell();
