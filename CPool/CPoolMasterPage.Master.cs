@@ -17,12 +17,12 @@ namespace CPool
             
             if (!IsPostBack)
             {
-                int trip;
+                int id;
                 string tripID = Page.Request.QueryString.Get("TripID");
                 string userId = Page.Request.QueryString.Get("UserId");
-                if (Int32.TryParse(tripID, out trip))//TripID
+                if (Int32.TryParse(tripID, out id))//TripID
                     cPoolHeader.Visible = false;
-                if (Int32.TryParse(userId, out trip))// the other users details
+                if (Int32.TryParse(userId, out id))// the other users details
                     cPoolHeader.Visible = false;
                 // A visitor who is not logged in (registering) has no name to show.
                 if (Page.User.Identity.IsAuthenticated)

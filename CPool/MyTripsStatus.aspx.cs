@@ -173,15 +173,15 @@ namespace CPool
 
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                TripMatch g1 = e.Row.DataItem as TripMatch;
-                string strTripAction = "OpenTripWindow(" + Convert.ToInt32(this.ViewState["TripAction"]) + "," + g1.TripId + ")";
-                string strUserId = "OpenUserWindow(" + g1.TripUserId + ")";
+                TripMatch tripMatch = e.Row.DataItem as TripMatch;
+                string strTripAction = "OpenTripWindow(" + Convert.ToInt32(this.ViewState["TripAction"]) + "," + tripMatch.TripId + ")";
+                string strUserId = "OpenUserWindow(" + tripMatch.TripUserId + ")";
                 ((LinkButton)(e.Row.FindControl("lnbPersonName"))).Attributes.Add("onclick", strUserId);
                 ((LinkButton)(e.Row.FindControl("lnbDestination"))).Attributes.Add("onclick", strTripAction);
                 switch (Convert.ToInt32(this.ViewState["TripAction"]))
                 {
                     case (int)enmTripAction.Offering:
-                        if (g1.TripStatus == (int)enmTripStatus.IsMatchedOffer)
+                        if (tripMatch.TripStatus == (int)enmTripStatus.IsMatchedOffer)
                         {
                             ((CheckBox)(e.Row.FindControl("cbxJoin"))).Checked = true;
                             e.Row.ApplyStyle(gvMatch.SelectedRowStyle);
@@ -190,7 +190,7 @@ namespace CPool
                             ((CheckBox)(e.Row.FindControl("cbxJoin"))).Checked = false;
                         break;
                     case (int)enmTripAction.Applying:
-                        if (g1.TripMatchId != -1)
+                        if (tripMatch.TripMatchId != -1)
                         {
                             ((CheckBox)(e.Row.FindControl("cbxJoin"))).Checked = true;
                             e.Row.ApplyStyle(gvMatch.SelectedRowStyle);

@@ -21,23 +21,23 @@ namespace CPoolDAL
         /// </summary>
         public static User CreateUsers(DataRow row)
         {
-            User User = new User();
+            User user = new User();
 
-            User.UserId = BaseFactory.GetIntValue(row["User_Id"]);
-            User.UserLastName = BaseFactory.GetStringValue(row["User_LastName"]);
-            User.UserFirstName = BaseFactory.GetStringValue(row["User_FirstName"]);
-            User.CellPhoneNumber = BaseFactory.GetStringValue(row["User_CellPhoneNumber"]);
-            User.OfficePhoneNumber = BaseFactory.GetStringValue(row["User_OfficePhoneNumber"]);
-            User.EmailAddress = BaseFactory.GetStringValue(row["User_EMailAddress"]);
-            User.DefaultDestination = BaseFactory.GetIntValue(row["User_DefaultDestination"]);
-            User.DefaultTimeSpanFrom = BaseFactory.GetStringValue(row["User_DefaultTimeSpanFrom"]);
-            User.DefaultTimeSpanTill = BaseFactory.GetStringValue(row["User_DefaultTimeSpanTill"]);
+            user.UserId = BaseFactory.GetIntValue(row["User_Id"]);
+            user.UserLastName = BaseFactory.GetStringValue(row["User_LastName"]);
+            user.UserFirstName = BaseFactory.GetStringValue(row["User_FirstName"]);
+            user.CellPhoneNumber = BaseFactory.GetStringValue(row["User_CellPhoneNumber"]);
+            user.OfficePhoneNumber = BaseFactory.GetStringValue(row["User_OfficePhoneNumber"]);
+            user.EmailAddress = BaseFactory.GetStringValue(row["User_EMailAddress"]);
+            user.DefaultDestination = BaseFactory.GetIntValue(row["User_DefaultDestination"]);
+            user.DefaultTimeSpanFrom = BaseFactory.GetStringValue(row["User_DefaultTimeSpanFrom"]);
+            user.DefaultTimeSpanTill = BaseFactory.GetStringValue(row["User_DefaultTimeSpanTill"]);
             // The column is spelled Available while the property keeps its own spelling; rename
             // both sides together if either changes.
-            User.DefaultPlacesAvailble = BaseFactory.GetIntValue(row["User_DefaultPlacesAvailable"]);
-            User.UserPassword = BaseFactory.GetStringValue(row["User_Password"]);
+            user.DefaultPlacesAvailble = BaseFactory.GetIntValue(row["User_DefaultPlacesAvailable"]);
+            user.UserPassword = BaseFactory.GetStringValue(row["User_Password"]);
 
-            return User;
+            return user;
         }
 
         /// <summary>
@@ -46,28 +46,28 @@ namespace CPoolDAL
         /// </summary>
         public static Trip CreateTrips(DataRow row)
         {
-            Trip Trip = new Trip();
+            Trip trip = new Trip();
 
-            Trip.TripId = BaseFactory.GetIntValue(row["Trip_Id"]);
-            Trip.TripUserId = BaseFactory.GetIntValue(row["Trip_UserId"]);
-            Trip.TripAction = BaseFactory.GetIntValue(row["Trip_Action"]);
-            Trip.TripDate = BaseFactory.GetDateTimeValue(row["Trip_Date"]);
+            trip.TripId = BaseFactory.GetIntValue(row["Trip_Id"]);
+            trip.TripUserId = BaseFactory.GetIntValue(row["Trip_UserId"]);
+            trip.TripAction = BaseFactory.GetIntValue(row["Trip_Action"]);
+            trip.TripDate = BaseFactory.GetDateTimeValue(row["Trip_Date"]);
             // Property names keep their spelling Destinishion while the column is
             // Trip_CodeDestination.
-            Trip.TripCodeDestinishion = BaseFactory.GetIntValue(row["Trip_CodeDestination"]);
-            Trip.TripTeurDestinishion = BaseFactory.GetStringValue(row["TeurDestination"]);
-            Trip.TripTimeSpanFrom = BaseFactory.GetStringValue(row["Trip_TimeSpanFrom"]);
-            Trip.TripTimeSpanTill = BaseFactory.GetStringValue(row["Trip_TimeSpanTill"]);
-            Trip.TripPickupLocation = BaseFactory.GetIntValue(row["Trip_CodePickupLocation"]);
-            Trip.TripTeurPickupLocation = BaseFactory.GetStringValue(row["TeurPickupLocation"]);
-            Trip.TripPlacesAvailable = BaseFactory.GetIntValue(row["Trip_PlaceAvailable"]);
-            Trip.TripComments = BaseFactory.GetStringValue(row["Trip_Comments"]);
-            Trip.TripMatchId = BaseFactory.GetIntValue(row["Trip_MatchId"]);
-            Trip.TripCreateTime = BaseFactory.GetDateTimeValue(row["Trip_CreationTime"]);
-            Trip.TripStatus = BaseFactory.GetIntValue(row["Trip_Status"]);
-            Trip.TripTeurStatus = BaseFactory.GetStringValue(row["TeurStatus"]);
+            trip.TripCodeDestinishion = BaseFactory.GetIntValue(row["Trip_CodeDestination"]);
+            trip.TripTeurDestinishion = BaseFactory.GetStringValue(row["TeurDestination"]);
+            trip.TripTimeSpanFrom = BaseFactory.GetStringValue(row["Trip_TimeSpanFrom"]);
+            trip.TripTimeSpanTill = BaseFactory.GetStringValue(row["Trip_TimeSpanTill"]);
+            trip.TripPickupLocation = BaseFactory.GetIntValue(row["Trip_CodePickupLocation"]);
+            trip.TripTeurPickupLocation = BaseFactory.GetStringValue(row["TeurPickupLocation"]);
+            trip.TripPlacesAvailable = BaseFactory.GetIntValue(row["Trip_PlaceAvailable"]);
+            trip.TripComments = BaseFactory.GetStringValue(row["Trip_Comments"]);
+            trip.TripMatchId = BaseFactory.GetIntValue(row["Trip_MatchId"]);
+            trip.TripCreateTime = BaseFactory.GetDateTimeValue(row["Trip_CreationTime"]);
+            trip.TripStatus = BaseFactory.GetIntValue(row["Trip_Status"]);
+            trip.TripTeurStatus = BaseFactory.GetStringValue(row["TeurStatus"]);
 
-            return Trip;
+            return trip;
         }
 
         /// <summary>
@@ -76,21 +76,21 @@ namespace CPoolDAL
         /// </summary>
         public static TripMatch CreateTripMatch(DataRow row)
         {
-            TripMatch TripMatch = new TripMatch();
+            TripMatch tripMatch = new TripMatch();
 
-            TripMatch.TripId = BaseFactory.GetIntValue(row["Trip_Id"]);
-            TripMatch.TripUserId = BaseFactory.GetIntValue(row["Trip_UserId"]);
-            TripMatch.PersonName = BaseFactory.GetStringValue(row["PersonName"]);
-            TripMatch.TripCodeDestination = BaseFactory.GetIntValue(row["Trip_CodeDestination"]);
-            TripMatch.TeurDestination = BaseFactory.GetStringValue(row["TeurDestination"]);
-            TripMatch.TripTimeSpanFrom = BaseFactory.GetStringValue(row["Trip_TimeSpanFrom"]);
-            TripMatch.TripTimeSpanTill = BaseFactory.GetStringValue(row["Trip_TimeSpanTill"]);
-            TripMatch.TripPlaceAvailable = BaseFactory.GetIntValue(row["Trip_PlaceAvailable"]);
-            TripMatch.TripStatus = BaseFactory.GetIntValue(row["Trip_Status"]);
-            TripMatch.TripTeurStatus = BaseFactory.GetStringValue(row["TeurStatus"]);
-            TripMatch.TripMatchId = BaseFactory.GetIntValue(row["Trip_MatchId"]);
+            tripMatch.TripId = BaseFactory.GetIntValue(row["Trip_Id"]);
+            tripMatch.TripUserId = BaseFactory.GetIntValue(row["Trip_UserId"]);
+            tripMatch.PersonName = BaseFactory.GetStringValue(row["PersonName"]);
+            tripMatch.TripCodeDestination = BaseFactory.GetIntValue(row["Trip_CodeDestination"]);
+            tripMatch.TeurDestination = BaseFactory.GetStringValue(row["TeurDestination"]);
+            tripMatch.TripTimeSpanFrom = BaseFactory.GetStringValue(row["Trip_TimeSpanFrom"]);
+            tripMatch.TripTimeSpanTill = BaseFactory.GetStringValue(row["Trip_TimeSpanTill"]);
+            tripMatch.TripPlaceAvailable = BaseFactory.GetIntValue(row["Trip_PlaceAvailable"]);
+            tripMatch.TripStatus = BaseFactory.GetIntValue(row["Trip_Status"]);
+            tripMatch.TripTeurStatus = BaseFactory.GetStringValue(row["TeurStatus"]);
+            tripMatch.TripMatchId = BaseFactory.GetIntValue(row["Trip_MatchId"]);
 
-            return TripMatch;
+            return tripMatch;
         }
     }
 }

@@ -21,14 +21,14 @@ namespace CPoolDAL
         #region Methods
 
         /// <summary>
-        /// Action code 1 and today's date are fixed here, so callers cannot ask for other actions
-        /// or days.
+        /// The offering action and today's date are fixed here, so callers cannot ask for other
+        /// actions or days.
         /// </summary>
         public DataTable GetAvailableTrips()
         {
             SqlCommand commandSelect = new SqlCommand("GetAvailableTrips");
             commandSelect.CommandType = CommandType.StoredProcedure;
-            CreateParam(commandSelect, "TripAction", 1);
+            CreateParam(commandSelect, "TripAction", (int)enmTripAction.Offering);
             // DateTime.Today is the server's local date at midnight, so the query sees only the
             // date part.
             CreateParam(commandSelect, "TripDate", DateTime.Today);

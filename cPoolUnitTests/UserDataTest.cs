@@ -19,11 +19,11 @@ namespace cPoolUnitTests
         /// </summary>
         private TestContext testContextInstance;
         #endregion Attributes
-        #region Constractors
+        #region Constructors
         public UserDataTest()
         {
         }
-        #endregion Constractors
+        #endregion Constructors
         # region Functions
         /// <summary>
         ///Gets or sets the test context which provides
